@@ -57,3 +57,47 @@ public enum ADCVideoZoneType {
 	Interstitial,
 	V4VC,
 }
+
+/// <summary>
+/// Line numbers of a reply; line 0 is the result code.
+/// </summary>
+public enum ResParam {
+  RES,
+}
+
+/// <summary>
+/// Lines of the get_kuma_list.php reply.
+/// </summary>
+public enum MyPageParam {
+  RES,
+  KUMA_LIST = 3,
+}
+
+/// <summary>
+/// Lines of the get_mission_list.php reply.
+/// </summary>
+public enum MissionParam {
+  KUMA_LIST = 1,
+  DB1,
+  DB2,
+  DB3,
+  TOTAL_DB1,
+  TOTAL_DB2,
+  TOTAL_DB3,
+  TOTAL_DB4,
+  CHECK1,
+  CHECK2,
+  CHECK3,
+  TOTAL_CHECK1,
+  TOTAL_CHECK2,
+  TOTAL_CHECK3,
+  TOTAL_CHECK4,
+}
+
+/// <summary>
+/// The reward_type values of a reward.
+/// </summary>
+public enum RewardParam {
+  ITEM_GIFT = 1,
+  KUMA,
+}

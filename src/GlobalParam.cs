@@ -12,6 +12,9 @@ public class GlobalParam : MonoBehaviour {
     // App version
     public readonly string appVersion = "1_0_0";
 
+    // AES IV (サーバーと同じ固定値)
+    readonly string aesIv = "GAME_SERVER_IV16";
+
     // Error code
     public int errorCode = 0;
 
@@ -163,6 +166,7 @@ public class GlobalParam : MonoBehaviour {
         r.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
         r.Mode = System.Security.Cryptography.CipherMode.CBC;
         r.Key = System.Text.Encoding.UTF8.GetBytes( key );
+        r.IV = System.Text.Encoding.UTF8.GetBytes( aesIv );
         
         var encrypt = r.CreateEncryptor();
         var ms = new System.IO.MemoryStream();
@@ -190,6 +194,7 @@ public class GlobalParam : MonoBehaviour {
         r.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
         r.Mode = System.Security.Cryptography.CipherMode.CBC;
         r.Key = System.Text.Encoding.UTF8.GetBytes( key );
+        r.IV = System.Text.Encoding.UTF8.GetBytes( aesIv );
 
     
         var decrypt = r.CreateDecryptor();
@@ -202,7 +207,7 @@ public class GlobalParam : MonoBehaviour {
             decrypt , 
             System.Security.Cryptography.CryptoStreamMode.Read);
     
-        cs.Read( buf , 0 , buf.Length );
+        cs.CopyTo( new System.IO.MemoryStream( buf ) );
         
         return System.Text.Encoding.UTF8.GetString(buf);
     }

@@ -43,8 +43,8 @@ namespace Tutorial_2 {
             animal = objAnimal.GetComponent<MainAnimal>();
             animal.idxAnimal = _idx;
             // スキル効果付きの場合表示する
-            if (animal.activeBonusType != ACTIVEBONUSTYPE.NON) {
-                // The icon array is indexed by the bonus type minus one, and NON is filtered out
+            if (animal.activeBonusType != ACTIVE_BONUS_TYPE.NONE) {
+                // The icon array is indexed by the bonus type minus one, and NONE is filtered out
                 // first.
                 GameObject obj = Instantiate(MainStatics.animalManager.objIconActiveBonus[((int)animal.activeBonusType) - 1]);
                 obj.transform.SetParent(objAnimal.transform, false);

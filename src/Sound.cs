@@ -1,0 +1,104 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// BGM と SE の再生管理。
+/// BGM は "Sound" オブジェクトの AudioSource で鳴らし、シーンを跨いでも鳴り続ける。
+/// </summary>
+public static class Sound {
+
+	// 音声ファイルの置き場所 (Resources)
+	const string BGM_PATH = "Sound/BGM/";
+	const string SE_PATH = "Sound/SE/";
+
+	static Dictionary<string, AudioClip> dicBgm = new Dictionary<string, AudioClip>();
+	static Dictionary<string, AudioClip> dicSe = new Dictionary<string, AudioClip>();
+
+	static AudioSource sourceBgm;
+	static List<AudioSource> listSourceSe = new List<AudioSource>();
+
+	// "Sound" オブジェクトを用意する
+	static GameObject GetObject(){
+		if (sourceBgm == null) {
+			GameObject obj = new GameObject("Sound");
+			Object.DontDestroyOnLoad(obj);
+			sourceBgm = obj.AddComponent<AudioSource>();
+			sourceBgm.loop = true;
+			sourceBgm.mute = !GetActiveBGM();
+			listSourceSe.Clear();
+		}
+		return sourceBgm.gameObject;
+	}
+
+	public static void LoadBgm(string _key, string _fileName){
+		dicBgm[_key] = Resources.Load(BGM_PATH + _fileName, typeof(AudioClip)) as AudioClip;
+	}
+
+	public static void LoadSe(string _key, string _fileName){
+		dicSe[_key] = Resources.Load(SE_PATH + _fileName, typeof(AudioClip)) as AudioClip;
+	}
+
+	public static bool PlayBgm(string _key){
+		if (!dicBgm.ContainsKey(_key)) {
+			return false;
+		}
+		GetObject();
+		sourceBgm.Stop();
+		sourceBgm.clip = dicBgm[_key];
+		sourceBgm.Play();
+		return true;
+	}
+
+	public static void StopBgm(){
+		GetObject();
+		sourceBgm.Stop();
+	}
+
+	// _channel が -1 なら重ねて鳴らし、0 以上ならそのチャンネルの音を止めて鳴らす
+	public static bool PlaySe(string _key, int _channel = -1){
+		if (!dicSe.ContainsKey(_key) || !GetActiveSE()) {
+			return false;
+		}
+		GameObject obj = GetObject();
+		int index = _channel < 0 ? 0 : _channel;
+		while (listSourceSe.Count <= index) {
+			listSourceSe.Add(obj.AddComponent<AudioSource>());
+		}
+		if (_channel < 0) {
+			listSourceSe[index].PlayOneShot(dicSe[_key]);
+		} else {
+			listSourceSe[index].Stop();
+			listSourceSe[index].clip = dicSe[_key];
+			listSourceSe[index].Play();
+		}
+		return true;
+	}
+
+	// 設定の BGM オフに合わせて鳴らす / 止める
+	public static void ToggleActiveBGM(bool _active){
+		GetObject();
+		sourceBgm.mute = !_active;
+	}
+
+	// SE は設定のオフフラグを毎回見るので、鳴っている SE だけ止める
+	public static void SetActiveSE(bool _active){
+		if (!_active) {
+			foreach (AudioSource source in listSourceSe) {
+				source.Stop();
+			}
+		}
+	}
+
+	public static bool GetActiveBGM(){
+		return PlayerPrefs.GetInt(Const.dicSettingName[SETTING_TYPE.BGM_OFF]) == 0;
+	}
+
+	public static bool GetActiveSE(){
+		return PlayerPrefs.GetInt(Const.dicSettingName[SETTING_TYPE.SE_OFF]) == 0;
+	}
+
+	public static void ChangeBGMPitch(float _pitch){
+		GetObject();
+		sourceBgm.pitch = _pitch;
+	}
+}

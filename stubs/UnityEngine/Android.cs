@@ -1,0 +1,45 @@
+// Stand-in for the Unity engine: AndroidJavaClass/AndroidJavaObject. The game's Java plug-ins are device code; the push
+// plug-in answers with a made-up device token, the billing plug-in answers every purchase unpaid, and every other call does nothing.
+using System;
+
+namespace UnityEngine {
+
+	public class AndroidJavaObject {
+		protected readonly string className;
+		public AndroidJavaObject(string className) { this.className = className; }
+		public void CallStatic(string methodName, params object[] args) { AndroidJavaClass.Answer(className, methodName, args); }
+	}
+
+	public class AndroidJavaClass : AndroidJavaObject {
+		static string purchaser, paidResult;
+
+		public AndroidJavaClass(string className) : base(className) { }
+
+		// For tests only: the next purchase answers paid, handing the plug-in's result string to onPurchaseResult.
+		public static void PayNextPurchase(string result) { paidResult = result; }
+
+		internal static void Answer(string className, string methodName, object[] args) {
+			if (className.Contains("GCM") && methodName == "initGCM") Later((string)args[0], "onGCMReady", "gcm-" + Guid.NewGuid().ToString("N"));
+			if (!className.Contains("Purchase")) return;
+			if (methodName == "initPurchase") {
+				purchaser = (string)args[0];
+				Later(purchaser, "onPurchaseReady", "");
+			}
+			else if (methodName == "checkPurchase") Later(purchaser, "onPurchaseCheckFinish", "");
+			else if ((methodName == "startPurchase" || methodName == "retryPurchase") && paidResult != null) {
+				Later(purchaser, "onPurchaseResult", paidResult);
+				paidResult = null;
+			}
+			else if (methodName == "startPurchase" || methodName == "retryPurchase") Later(purchaser, "onPurchaseError", "0");
+		}
+
+		// As the plug-in's UnitySendMessage: delivered on the next frame to the active object of that name.
+		static void Later(string objectName, string methodName, string message) {
+			Loop.nextFrame.Add(() => {
+				GameObject g = EngineHost.FindActive(objectName);
+				if (g == null) Debug.Log("UnitySendMessage: no object " + objectName);
+				else g.SendMessage(methodName, message);
+			});
+		}
+	}
+}
