@@ -42,6 +42,12 @@ public static class SceneTable
 	{
 		switch (scene)
 		{
+			case "Main":
+				MainScene.Build();
+				return;
+			case "Tutorial":
+				MainScene.BuildTutorial();
+				return;
 			case "Opening":
 				Add<opening>(o => o.nextscenename = "Top");
 				return;
