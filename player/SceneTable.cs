@@ -15,7 +15,6 @@ public static class SceneTable
 		["Resistration"] = new Type[0],
 		["Error"] = new[] { typeof(ErrorManager) },
 		["Mypage"] = new[] { typeof(MypageManager), typeof(ButtonSound) },
-		["Result"] = new[] { typeof(ResultManager), typeof(ResultPanelUI), typeof(ResultPanelHighScore), typeof(ResultPanelShare) },
 		["HeartBuy"] = new[] { typeof(HeartBuyManager), typeof(HCKPanelManager) },
 		["CoinBuy"] = new[] { typeof(CoinBuyManager), typeof(HCKPanelManager) },
 		["KumakanBuy"] = new[] { typeof(KumakanBuyManager) },
@@ -47,6 +46,9 @@ public static class SceneTable
 				return;
 			case "Tutorial":
 				MainScene.BuildTutorial();
+				return;
+			case "Result":
+				MainScene.BuildResult();
 				return;
 			case "Opening":
 				Add<opening>(o => o.nextscenename = "Top");

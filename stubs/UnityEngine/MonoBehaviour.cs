@@ -23,7 +23,7 @@ namespace UnityEngine {
 	}
 
 	public class MonoBehaviour : Behaviour {
-		internal bool awoken, started;
+		internal bool awoken, started, copied;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Loop.StartRoutine(this, routine); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -85,7 +85,7 @@ namespace UnityEngine {
 
 		internal static void Wake(MonoBehaviour b) {
 			b.awoken = true;
-			Placeholders.Fill(b);
+			if (!b.copied) Placeholders.Fill(b);
 			Send(b, "Awake");
 			if (b.enabledFlag && Live(b)) Send(b, "OnEnable");
 		}

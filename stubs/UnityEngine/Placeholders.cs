@@ -102,6 +102,8 @@ namespace UnityEngine {
 				Component n = (Component)Activator.CreateInstance(c.GetType(), true);
 				n.gameObject = g;
 				if (n is Behaviour) ((Behaviour)n).enabledFlag = ((Behaviour)c).enabledFlag;
+				// A copy of an object the scene made keeps its original's values, empty references included.
+				if (n is MonoBehaviour) ((MonoBehaviour)n).copied = !s.placeholder;
 				g.components.Add(n);
 				map[c] = n;
 			}
