@@ -59,7 +59,7 @@ public static class MainScene
 		var mainManager = manager.AddComponent<TManager>();
 		Set(manager.AddComponent<TAnimals>(), "objIconActiveBonus", new[] { "Time", "Score", "Coin" }.Select(n => Child("IconActiveBonus" + n, prefabs.transform)).ToArray());
 		manager.AddComponent<TScore>();
-		manager.AddComponent<TSkill>();
+		Set(manager.AddComponent<TSkill>(), "stringLimitNum", "のこりn回");
 		Set(mainManager, "cubeContainer", cubeContainer);
 		Set(mainManager, "panelUI", panelUI);
 		Set(mainManager, "bgmFileName", new[] { "5" });

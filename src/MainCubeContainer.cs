@@ -1379,7 +1379,7 @@ public class MainCubeContainer : MonoBehaviour
     {
         int addNum = 0;
         int addNumMax = num;
-        if (addNumMax == 0)
+        if (addNumMax == 0 || addNumMax > MainStatics.animalManager.listAnimalOnCube.Count)
         {
             addNumMax = MainStatics.animalManager.listAnimalOnCube.Count;
         } 

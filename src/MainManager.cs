@@ -250,6 +250,8 @@ public class MainManager : MonoBehaviour {
 	private int bonusCoinTo;
 	/// <summary>何回目のコンティニューか</summary>
 	private int continueNum;
+	/// <summary>置換前のコンティニュー確認文</summary>
+	private string strNotesContinue;
 	/// <summary>今が超マジックガールモードか</summary>
 	private int maniac;
 
@@ -633,7 +635,11 @@ public class MainManager : MonoBehaviour {
 			arrTextContinue[3].text = ((long)res["coin"]).ToString("#,0");
 			
 			//確認文だけ [coin] と [sec] に含まれている部分を置換する
-			var notes = arrTextContinue[4].text;
+			if (strNotesContinue == null)
+			{
+				strNotesContinue = arrTextContinue[4].text;
+			}
+			var notes = strNotesContinue;
 			notes = notes.Replace("[coin]", ((long)res["need_coin"]).ToString());
 			notes = notes.Replace("[sec]", ((long)res["sec"]).ToString());
 			arrTextContinue[4].text = notes;
@@ -812,7 +818,7 @@ public class MainManager : MonoBehaviour {
 			return;
 		}
 		//フィーバー
-		StartFever(perSecFever[_doneNum - 2]);
+		StartFever(perSecFever[Mathf.Min(_doneNum - 2, perSecFever.Length - 1)]);
 	}
 
 	/// <summary>
