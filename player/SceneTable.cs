@@ -20,7 +20,7 @@ public static class SceneTable
 		["CoinBuy"] = new[] { typeof(CoinBuyManager), typeof(HCKPanelManager) },
 		["KumakanBuy"] = new[] { typeof(KumakanBuyManager) },
 		["AdditiveKumakanBuy"] = new[] { typeof(KumakanBuyManager) },
-		["GachaBuy"] = new[] { typeof(GachaBuyManager) },
+		["GachaBuy"] = new[] { typeof(GachaBuyManager), typeof(HCKPanelManager) },
 		["Gacha"] = new[] { typeof(gachaAnime) },
 		["Gacha_rare"] = new[] { typeof(gachaAnime) },
 		["FriendList"] = new[] { typeof(FriendManager) },
@@ -40,6 +40,9 @@ public static class SceneTable
 
 	public static void Build(string scene)
 	{
+		// The prefab GlobalParam shows when sales are stopped: its script, with the caption inside it.
+		var disabled = Resources.Load<GameObject>("Common/CanvasPurchaseDisabled").GetComponent<CanvasPurchaseDisabled>();
+		Set(disabled, "textCaption", disabled.transform.Find("textCaption").GetComponent<UnityEngine.UI.Text>());
 		switch (scene)
 		{
 			case "Main":

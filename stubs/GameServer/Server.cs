@@ -185,7 +185,7 @@ public static partial class Server
 	static void MakeUnits()
 	{
 		string[] names = { "にんじんくま", "トマトくま", "なすくま", "かぼちゃくま", "キャベツくま", "たまねぎくま", "ピーマンくま", "だいこんくま", "とうもろこしくま", "ブロッコリーくま", "さつまいもくま", "えだまめくま" };
-		int[] rarity = { 1, 1, 1, 2, 2, 2, 3, 3, 4, 4, 5, 5 };
+		int[] rarity = { 1, 1, 1, 1, 2, 2, 2, 2, 3, 3, 3, 3 };
 		for (int i = 0; i < names.Length; i++) {
 			int r = rarity[i];
 			Units.Add(new Unit { No = i + 1, Name = names[i], Rarity = r, MaxLevel = 10 + 5 * r, MinScore = 100 * r, MaxScore = 300 * r,

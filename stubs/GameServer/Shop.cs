@@ -8,11 +8,6 @@ public static partial class Server
 	// shop rows: no, hearts or coins, kuma-can price, bonus percent
 	static readonly int[][] HeartShop = { new[] { 1, 5, 1, 0 }, new[] { 2, 12, 2, 20 }, new[] { 3, 30, 5, 20 } };
 	static readonly int[][] CoinShop = { new[] { 1, 1000, 1, 0 }, new[] { 2, 6000, 5, 20 }, new[] { 3, 13000, 10, 30 } };
-	// kuma cans sold for money (the coinN entries of the account config)
-	public static readonly (string Id, string Name, int Num, int Price)[] Products = {
-		("kumakan_1", "くま缶×1", 1, 120), ("kumakan_5", "くま缶×5", 5, 600), ("kumakan_12", "くま缶×12", 12, 1200),
-		("kumakan_30", "くま缶×30", 30, 2900), ("kumakan_65", "くま缶×65", 65, 5800),
-	};
 
 	static partial void RegisterShop()
 	{
@@ -35,8 +30,8 @@ public static partial class Server
 		// called by the billing plug-in with the user's hash as sid, product_id and receipt; no receipt, no kuma cans
 		Endpoints["add_coin_sequence.php"] = r => {
 			var u = FindBy(u => u.Hash == r["sid"]);
-			var p = Products.FirstOrDefault(p => p.Id == r["product_id"]);
-			if (u == null || p.Id == null || string.IsNullOrEmpty(r["receipt"])) return "-1";
+			var p = CoinProducts.FirstOrDefault(p => p.ProductId == r["product_id"]);
+			if (u == null || p.ProductId == null || string.IsNullOrEmpty(r["receipt"])) return "-1";
 			u.Coin += p.Num;
 			return "0";
 		};

@@ -11,11 +11,11 @@ namespace UnityEngine {
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject {
-		static string purchaser, paidResult;
+		static string purchaser, purchaseUrl, productId, paidResult;
 
 		public AndroidJavaClass(string className) : base(className) { }
 
-		// For tests only: the next purchase answers paid, handing the plug-in's result string to onPurchaseResult.
+		// For tests only: the next purchase is paid with this receipt, which goes to the game's server and then to onPurchaseResult.
 		public static void PayNextPurchase(string result) { paidResult = result; }
 
 		internal static void Answer(string className, string methodName, object[] args) {
@@ -23,14 +23,29 @@ namespace UnityEngine {
 			if (!className.Contains("Purchase")) return;
 			if (methodName == "initPurchase") {
 				purchaser = (string)args[0];
+				purchaseUrl = (string)args[3];
 				Later(purchaser, "onPurchaseReady", "");
 			}
 			else if (methodName == "checkPurchase") Later(purchaser, "onPurchaseCheckFinish", "");
-			else if ((methodName == "startPurchase" || methodName == "retryPurchase") && paidResult != null) {
-				Later(purchaser, "onPurchaseResult", paidResult);
+			else if (methodName == "startPurchase" || methodName == "retryPurchase") {
+				if (args.Length > 0) productId = (string)args[0];
+				if (paidResult == null) {
+					Later(purchaser, "onPurchaseError", "0");
+					return;
+				}
+				WWWForm form = new WWWForm();
+				form.AddField("product_id", productId);
+				form.AddField("receipt", paidResult);
+				Reply(new WWW(purchaseUrl, form), paidResult);
 				paidResult = null;
 			}
-			else if (methodName == "startPurchase" || methodName == "retryPurchase") Later(purchaser, "onPurchaseError", "0");
+		}
+
+		// The game server's reply to the receipt decides the answer.
+		static void Reply(WWW www, string result) {
+			if (!www.isDone) Loop.nextFrame.Add(() => Reply(www, result));
+			else if (www.error == null && www.text == "0") Later(purchaser, "onPurchaseResult", result);
+			else Later(purchaser, "onPurchaseError", www.error ?? www.text);
 		}
 
 		// As the plug-in's UnitySendMessage: delivered on the next frame to the active object of that name.
