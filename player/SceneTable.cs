@@ -25,7 +25,7 @@ public static class SceneTable
 		["Gacha_rare"] = new[] { typeof(gachaAnime) },
 		["FriendList"] = new[] { typeof(FriendManager) },
 		["FriendSearch"] = new[] { typeof(FriendSearchManager) },
-		["Gift"] = new[] { typeof(GiftManager) },
+		["Gift"] = new[] { typeof(GiftManager), typeof(HCKPanelManager) },
 		["MyCommentChange"] = new[] { typeof(MyCommentChangeManager) },
 		["NameChange"] = new[] { typeof(NameChangeManager) },
 		["Setting"] = new[] { typeof(SettingManager) },
@@ -34,8 +34,8 @@ public static class SceneTable
 		["InheritingIDInput"] = new[] { typeof(InheritingIDInputManager) },
 		["InputSerialCode"] = new[] { typeof(InputSerialCodeManager) },
 		["Mission"] = new[] { typeof(MissionManager) },
-		["KumaList"] = new[] { typeof(KumaListManager) },
-		["UnitList"] = new[] { typeof(UnitListManager) },
+		["KumaList"] = new Type[0],
+		["UnitList"] = new Type[0],
 	};
 
 	public static void Build(string scene)
@@ -60,6 +60,18 @@ public static class SceneTable
 				var username = new GameObject("username");
 				username.AddComponent<UnityEngine.UI.Text>();
 				Add<ResistrationManager>(r => Set(r, "username", username));
+				break;
+			case "KumaList":
+				// A model for each unit of the server's master list, in list order.
+				Add<KumaListManager>(k => Set(k, "Kuma3D", Enumerable.Range(1, 12).Select(i => GameObject.Find("Kuma3D/c" + i)).ToArray()));
+				break;
+			case "UnitList":
+				// The scroll view inside its frame, and the detail texts in the order the manager fills them.
+				string[] details = { "UnitNameText", "UnitLevelText", "UnitScoreText", "UnitCoinText", "UnitExplainText", "UnitSkillText", "UnitBonusText" };
+				Add<UnitListManager>(u => {
+					Set(u, "scrollRect", GameObject.Find("UnitListFrame/UnitListScroll").GetComponent<UnityEngine.UI.ScrollRect>());
+					Set(u, "textDetail", details.Select(d => GameObject.Find(d).GetComponent<UnityEngine.UI.Text>()).ToArray());
+				});
 				break;
 		}
 		if (!Scripts.TryGetValue(scene, out var scripts)) throw new ArgumentException("no scene " + scene);

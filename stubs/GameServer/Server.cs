@@ -188,8 +188,9 @@ public static partial class Server
 		int[] rarity = { 1, 1, 1, 2, 2, 2, 3, 3, 4, 4, 5, 5 };
 		for (int i = 0; i < names.Length; i++) {
 			int r = rarity[i];
-			Units.Add(new Unit { No = i + 1, Name = names[i], Rarity = r, MaxLevel = 10 + 5 * r, MinScore = 100 * r, MaxScore = 300 * r,
-				MinCoin = 10 * r, MaxCoin = 30 * r, Explanation = "畑でそだった" + names[i] + "。", SkillExplanation = names[i] + "をそろえるとスキルゲージがたまる" });
+			// max level 99, as GiftManager writes it; score and coin rise by whole steps a level, as KumaListManager divides first
+			Units.Add(new Unit { No = i + 1, Name = names[i], Rarity = r, MaxLevel = 99, MinScore = 100 * r, MaxScore = 296 * r,
+				MinCoin = 10 * r, MaxCoin = 108 * r, Explanation = "畑でそだった" + names[i] + "。", SkillExplanation = names[i] + "をそろえるとスキルゲージがたまる" });
 		}
 	}
 

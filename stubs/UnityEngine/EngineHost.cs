@@ -12,9 +12,11 @@ namespace UnityEngine {
 		public static void Step() { Loop.Step(); }
 		public static void SetMouse(Vector3 screenPos, bool down) { Input.nextPosition = screenPos; Input.nextDown = down; }
 
+		// "path#n": the n-th (from 0) of the active objects at that path, e.g. one of a list's copies.
 		public static GameObject FindActive(string name) {
-			string[] path = name.Split('/');
-			return Loop.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.transform.Matches(path));
+			string[] at = name.Split('#');
+			string[] path = at[0].Split('/');
+			return Loop.SceneObjects().Where(g => g.activeInHierarchy && g.transform.Matches(path)).ElementAtOrDefault(at.Length > 1 ? int.Parse(at[1]) : 0);
 		}
 
 		public static List<string> ShownTexts() {
