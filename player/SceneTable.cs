@@ -48,6 +48,26 @@ public static class SceneTable
 			case "Tutorial":
 				MainScene.BuildTutorial();
 				return;
+			case "FriendSearch":
+				Add<FriendSearchManager>(m => Set(m, "SearchID", Field("SearchID")));
+				return;
+			case "NameChange":
+				Add<NameChangeManager>(m => Set(m, "username", Field("username")));
+				return;
+			case "MyCommentChange":
+				Add<MyCommentChangeManager>(m => Set(m, "mycomment", Field("mycomment")));
+				return;
+			case "InputSerialCode":
+				Add<InputSerialCodeManager>(m => Set(m, "username", Field("username")));
+				return;
+			case "InheritingIDOutput":
+				Field("Passcode1");
+				Field("Passcode2");
+				break;
+			case "InheritingIDInput":
+				Field("IDcode");
+				Field("Passcode");
+				break;
 			case "Opening":
 				Add<opening>(o => o.nextscenename = "Top");
 				return;
@@ -73,6 +93,14 @@ public static class SceneTable
 		obj.SetActive(false);
 		setup(obj.AddComponent<T>());
 		obj.SetActive(true);
+	}
+
+	// An input field's text, which the player types into (`name.set_text value`).
+	static GameObject Field(string name)
+	{
+		var field = new GameObject(name);
+		field.AddComponent<UnityEngine.UI.Text>();
+		return field;
 	}
 
 	// An inspector value of a private [SerializeField] field.
