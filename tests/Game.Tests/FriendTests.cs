@@ -166,7 +166,7 @@ public class FriendTests
 		Redeem("KUMAKAN5");
 		Play.Until(() => Play.Shown("WarningText") == null);
 		Open("Gift");
-		Play.Until(() => Play.Shown("content/0/Text")?.StartsWith("シリアルコード特典") == true);
+		Play.Until(() => EngineHost.ShownTexts().Any(t => t.Contains("シリアルコード特典\nくま缶×5")));
 	}
 
 	[Fact]
