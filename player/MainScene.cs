@@ -10,15 +10,39 @@ public static class MainScene
 		Build<MainManager, MainAnimalManager, MainScoreManager, MainSkillManager, MainCubeContainer, MainCube, MainCubePlane, MainPanelUI>().SetActive(true);
 	}
 
+	// The tutorial's round: its explanation panels (0 and 1 with their OK and Play buttons; 2 has none, the
+	// twist it asks for closes it), the swipe guides, and the pairs it adds after each scripted line.
 	public static void BuildTutorial()
 	{
+		Build<Tutorial_2.MainManager, Tutorial_2.MainAnimalManager, Tutorial_2.MainScoreManager, Tutorial_2.MainSkillManager,
+			Tutorial_2.MainCubeContainer, Tutorial_2.MainCube, Tutorial_2.MainCubePlane, Tutorial_2.MainPanelUI>((manager, container) =>
+		{
+			var panels = new[] { 0, 1, 2 }.Select(i => Inactive("Explain" + i)).ToArray();
+			Set(manager, "objExplain", panels);
+			Set(manager, "textExplain", panels.Select(p => Child("textExplain", p.transform).AddComponent<Text>()).ToArray());
+			Set(manager, "objButtonTap", panels.Select((p, i) => i < 2 ? Inactive("ButtonTap", p.transform) : null).ToArray());
+			Set(manager, "objButtonPlay", panels.Select((p, i) => i < 2 ? Inactive("ButtonPlay", p.transform) : null).ToArray());
+			Set(manager, "objFingerSwipeCubes", new[] { 0, 1, 2 }.Select(i => Inactive("FingerSwipeCube" + i)).ToArray());
+			Set(manager, "dataExplain", Enumerable.Range(0, 8).Select(i => new Tutorial_2.MainManager.DataExplain()).ToArray());
+			Set(container, "mainManager", manager);
+			Set(container, "addAnimals", new[] {
+				Pair(2, 0, 0, 1, PLANE.BACK, 1, 1, 1, PLANE.BACK), Pair(1, 0, 0, 0, PLANE.BOTTOM, 0, 0, 1, PLANE.BACK),
+				Pair(2, 0, 1, 1, PLANE.TOP, 1, 1, 0, PLANE.FRONT), Pair(0, 1, 0, 0, PLANE.RIGHT, 0, 1, 0, PLANE.LEFT),
+				Pair(1, 1, 0, 1, PLANE.RIGHT, 0, 0, 0, PLANE.FRONT) });
+		}).SetActive(true);
+	}
+
+	// One scripted pair: the animal's index, then each of two cubes' places with the face it gets.
+	static Tutorial_2.MainCubeContainer.DataAddAnimal Pair(int animal, int x1, int y1, int z1, PLANE plane1, int x2, int y2, int z2, PLANE plane2)
+	{
+		return new Tutorial_2.MainCubeContainer.DataAddAnimal { idxAnimal = animal, x = new[] { x1, x2 }, y = new[] { y1, y2 }, z = new[] { z1, z2 }, plane = new[] { plane1, plane2 } };
 	}
 
 	// The round's objects, the same for the Main scene's classes and the tutorial's twins: the camera
 	// facing the cube, the container (then Outer, then Inner) with its blank cube prefab, the UI panel
-	// and "Manager", wired as the scene would wire them. Returns "Manager", still inactive, for the
-	// caller's own values; SetActive(true) starts the round.
-	public static GameObject Build<TManager, TAnimals, TScore, TSkill, TContainer, TCube, TPlane, TPanel>()
+	// and "Manager", wired as the scene would wire them; setup gives the caller's own values before the
+	// container wakes. Returns "Manager", still inactive; SetActive(true) starts the round.
+	public static GameObject Build<TManager, TAnimals, TScore, TSkill, TContainer, TCube, TPlane, TPanel>(Action<TManager, TContainer> setup = null)
 		where TManager : MonoBehaviour where TAnimals : MonoBehaviour where TScore : MonoBehaviour where TSkill : MonoBehaviour
 		where TContainer : MonoBehaviour where TCube : MonoBehaviour where TPlane : MonoBehaviour where TPanel : MonoBehaviour
 	{
@@ -72,6 +96,7 @@ public static class MainScene
 		Set(mainManager, "arrTextContinue", continueTexts);
 		Set(mainManager, "arrTextBoxBonus", Dialog(mainManager, "panelBoxBonus", "BonusScore", "BonusCoin"));
 
+		setup?.Invoke(mainManager, cubeContainer);
 		container.SetActive(true);
 		panel.SetActive(true);
 		return manager;

@@ -11,12 +11,9 @@ public static partial class Server
 	{
 		Endpoints["get_user_unit_for_puzzle.php"] = Session((r, u) =>
 			Lines(0, Enc(u, new { animal = u.Units.OrderBy(p => p.Key).Select(p => Animal(Units[p.Key - 1], p.Value)).ToList() })));
-		// the tutorial's fixed units 1 to 3; line 2: 0 on the first run
-		Endpoints["get_user_unit_for_tutorial.php"] = Session((r, u) => {
-			int seen = u.TutorialSeen ? 1 : 0;
-			u.TutorialSeen = true;
-			return Lines(0, Enc(u, new { animal = Units.Take(3).Select(m => Animal(m, 1)).ToList() }), seen);
-		});
+		// the tutorial's fixed units 1 to 3; line 2: 0 until the tutorial is ended (its first run)
+		Endpoints["get_user_unit_for_tutorial.php"] = Session((r, u) =>
+			Lines(0, Enc(u, new { animal = Units.Take(3).Select(m => Animal(m, 1)).ToList() }), u.TutorialEnd ? 1 : 0));
 		Endpoints["set_user_score.php"] = Session((r, u) => {
 			var p = r.Param();
 			int score = int.Parse(p["score"]), coin = int.Parse(p["coin"]), m = int.Parse(p["maniac"]);
@@ -74,9 +71,4 @@ public static partial class Server
 			{ "a_t", bonus }, { "a_v", bonus == 1 ? m.Rarity : 5 * m.Rarity },
 		};
 	}
-}
-
-public partial class User
-{
-	public bool TutorialSeen;
 }
