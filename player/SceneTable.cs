@@ -15,7 +15,6 @@ public static class SceneTable
 		["Resistration"] = new Type[0],
 		["Error"] = new[] { typeof(ErrorManager) },
 		["Mypage"] = new[] { typeof(MypageManager), typeof(ButtonSound) },
-		["Result"] = new[] { typeof(ResultManager), typeof(ResultPanelUI), typeof(ResultPanelHighScore), typeof(ResultPanelShare) },
 		["HeartBuy"] = new[] { typeof(HeartBuyManager), typeof(HCKPanelManager) },
 		["CoinBuy"] = new[] { typeof(CoinBuyManager), typeof(HCKPanelManager) },
 		["KumakanBuy"] = new[] { typeof(KumakanBuyManager) },
@@ -71,6 +70,9 @@ public static class SceneTable
 				Field("IDcode");
 				Field("Passcode");
 				break;
+			case "Result":
+				MainScene.BuildResult();
+				return;
 			case "Opening":
 				Add<opening>(o => o.nextscenename = "Top");
 				return;
