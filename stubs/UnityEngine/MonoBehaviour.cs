@@ -213,7 +213,9 @@ namespace UnityEngine {
 		}
 
 		internal static void Reset() {
-			foreach (GameObject g in SceneObjects().Where(g => g.transform.parent == null)) Kill(g);
+			// Objects made by OnDisable/OnDestroy on the way go too.
+			for (List<GameObject> roots; (roots = SceneObjects().Where(g => g.transform.parent == null).ToList()).Count > 0; )
+				foreach (GameObject g in roots) Kill(g);
 			objects.Clear();
 			routines.Clear(); invokes.Clear(); destroys.Clear(); loads.Clear(); nextFrame.Clear();
 		}
