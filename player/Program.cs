@@ -1,6 +1,7 @@
 // The start: plays the Unity engine player's part for the game's scripts. It loads the first scene,
 // runs frames at 60 per second, and reads one command a line from standard input:
 //   Object.Method [argument]   what a button wired in the scene would do (SendMessage)
+//   Object.onClick             a click on the object's Button, for buttons wired in code (AddListener)
 //   scene Name                 what a SceneChange button does (Application.LoadLevel)
 //   tap x y / drag x1 y1 x2 y2 a touch at screen points
 //   screen                     every active Text with its object path
@@ -79,6 +80,11 @@ static class Program
 		var target = EngineHost.FindActive(words[0].Substring(0, dot));
 		var name = words[0].Substring(dot + 1);
 		if (target == null) throw new Exception("no active object " + words[0].Substring(0, dot));
+		if (rest == null && name == "onClick")
+		{
+			target.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			return;
+		}
 		if (rest == null)
 		{
 			target.SendMessage(name);

@@ -14,7 +14,7 @@ public static class SceneTable
 		["Top"] = new[] { typeof(ButtonSound) },
 		["Resistration"] = new Type[0],
 		["Error"] = new[] { typeof(ErrorManager) },
-		["Mypage"] = new[] { typeof(MypageManager), typeof(ButtonSound) },
+		["Mypage"] = new[] { typeof(ButtonSound) },
 		["Result"] = new[] { typeof(ResultManager), typeof(ResultPanelUI), typeof(ResultPanelHighScore), typeof(ResultPanelShare) },
 		["HeartBuy"] = new[] { typeof(HeartBuyManager), typeof(HCKPanelManager) },
 		["CoinBuy"] = new[] { typeof(CoinBuyManager), typeof(HCKPanelManager) },
@@ -61,13 +61,16 @@ public static class SceneTable
 				username.AddComponent<UnityEngine.UI.Text>();
 				Add<ResistrationManager>(r => Set(r, "username", username));
 				break;
+			case "Mypage":
+				MypageScene.Build();
+				break;
 		}
 		if (!Scripts.TryGetValue(scene, out var scripts)) throw new ArgumentException("no scene " + scene);
 		foreach (var script in scripts) new GameObject(script.Name).AddComponent(script);
 	}
 
 	// Adds the script with its inspector values set before its Awake, as a scene file would.
-	static void Add<T>(Action<T> setup) where T : Component
+	internal static void Add<T>(Action<T> setup) where T : Component
 	{
 		var obj = new GameObject(typeof(T).Name);
 		obj.SetActive(false);
@@ -76,7 +79,7 @@ public static class SceneTable
 	}
 
 	// An inspector value of a private [SerializeField] field.
-	static void Set(object script, string field, object value)
+	internal static void Set(object script, string field, object value)
 	{
 		script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(script, value);
 	}

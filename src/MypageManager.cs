@@ -904,7 +904,7 @@ public class MypageManager : MonoBehaviour {
         }
         // On success the normal and maniac friend rows for the same user are both greyed out and
         // disabled. The normal row's count-down is set from the time limit in the second result
-        // field; the maniac row records the time it was disabled.
+        // field and records the time it was disabled, from which the maniac row's count-down reads.
         if(int.Parse(res_list[0]) == 0){///ハートを贈るに成功した時の処理
             friendRankingContent.FindChild(heartSendID.ToString()).transform.FindChild("HeartButton")
                 .transform.FindChild("CheckButtonImage").gameObject.GetComponent<Image>().color = Color.gray;
@@ -920,9 +920,9 @@ public class MypageManager : MonoBehaviour {
                 .GetComponent<Button>().interactable = false;
             friendRankingManiacContent.FindChild(heartSendID.ToString()).transform.FindChild("LimitPanel")
                 .gameObject.SetActive(true);
-            friendRankingManiacContent.FindChild(heartSendID.ToString()).transform.FindChild("LimitPanel")
+            friendRankingContent.FindChild(heartSendID.ToString()).transform.FindChild("LimitPanel")
                 .GetComponent<HeartSendLimitCountDown>().disableFlag = true;
-            friendRankingManiacContent.FindChild(heartSendID.ToString()).transform.FindChild("LimitPanel")
+            friendRankingContent.FindChild(heartSendID.ToString()).transform.FindChild("LimitPanel")
                 .GetComponent<HeartSendLimitCountDown>().timeDisable = DateTime.Now;
             //ハートを贈る為のPanelを消去
             HeartSendCheckBase.SetActive(false);

@@ -61,7 +61,7 @@ public static partial class Server
 	}
 
 	// by target_id (a ranking row's user id) or else by the invite ID typed; line 2 the relation
-	// (search: 1 asked, 2 friends, 3 asking me, 0 none; offer=1: 0 sent, 1 asked, 2 asking me, 3 friends, 4/5 a list full)
+	// (search: 1 asked, 2 friends, 3 asking me, 0 none; offer=1: 0 sent, 1 asked, 3 friends, 4/5 a list full)
 	static string FriendSearch(Req r, User u)
 	{
 		int id = r.Int("target_id");
@@ -75,6 +75,13 @@ public static partial class Server
 			if (relation == 0 && t.Friends.Count >= FriendMax) relation = 4;
 			if (relation == 0 && u.Friends.Count >= FriendMax) relation = 5;
 			if (relation == 0) t.FriendRequests.Add(u.Id);
+			// src has no way to accept a request: two users who each offered to the other are friends
+			if (relation == 2) {
+				u.FriendRequests.Remove(t.Id);
+				u.Friends.Add(t.Id);
+				t.Friends.Add(u.Id);
+				relation = 3;
+			}
 		}
 		var detail = new { nickname = t.Name, mycomment = t.Comment, score = t.BestScore[0], leader_unit_no = t.Leader };
 		return Lines(0, Enc(u, detail), relation);

@@ -92,6 +92,7 @@ public static partial class Server
 		u.Sid = NewKey(32);
 		if (u.LastLogin.Date != DateTime.Today) u.Add("login_days");
 		u.LastLogin = DateTime.Now;
+		Console.WriteLine("server: login " + u.Name + " user_id " + u.Id + " sid " + u.Sid);
 		return Lines(0, u.Sid, 3600, u.UserKey);
 	}
 

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: AndroidJavaClass/AndroidJavaObject. The game's Java plug-ins are device code; the push
-// plug-in answers with a made-up device token, the billing plug-in answers every purchase unpaid, and every other call does nothing.
+// plug-in answers with a made-up device token, the billing plug-in answers every purchase unpaid, the local-notification
+// plug-in logs its calls, and every other call does nothing.
 using System;
 
 namespace UnityEngine {
@@ -19,6 +20,7 @@ namespace UnityEngine {
 		public static void PayNextPurchase(string result) { paidResult = result; }
 
 		internal static void Answer(string className, string methodName, object[] args) {
+			if (className.Contains("LocalNotification")) Debug.Log("LocalNotification." + methodName + ": " + string.Join(", ", args));
 			if (className.Contains("GCM") && methodName == "initGCM") Later((string)args[0], "onGCMReady", "gcm-" + Guid.NewGuid().ToString("N"));
 			if (!className.Contains("Purchase")) return;
 			if (methodName == "initPurchase") {
