@@ -14,7 +14,7 @@ public static class SceneTable
 		["Top"] = new[] { typeof(ButtonSound) },
 		["Resistration"] = new Type[0],
 		["Error"] = new[] { typeof(ErrorManager) },
-		["Mypage"] = new[] { typeof(MypageManager), typeof(ButtonSound) },
+		["Mypage"] = new[] { typeof(ButtonSound) },
 		["HeartBuy"] = new[] { typeof(HeartBuyManager), typeof(HCKPanelManager) },
 		["CoinBuy"] = new[] { typeof(CoinBuyManager), typeof(HCKPanelManager) },
 		["KumakanBuy"] = new[] { typeof(KumakanBuyManager) },
@@ -98,13 +98,16 @@ public static class SceneTable
 					Set(u, "textDetail", details.Select(d => GameObject.Find(d).GetComponent<UnityEngine.UI.Text>()).ToArray());
 				});
 				break;
+			case "Mypage":
+				MypageScene.Build();
+				break;
 		}
 		if (!Scripts.TryGetValue(scene, out var scripts)) throw new ArgumentException("no scene " + scene);
 		foreach (var script in scripts) new GameObject(script.Name).AddComponent(script);
 	}
 
 	// Adds the script with its inspector values set before its Awake, as a scene file would.
-	static void Add<T>(Action<T> setup) where T : Component
+	internal static void Add<T>(Action<T> setup) where T : Component
 	{
 		var obj = new GameObject(typeof(T).Name);
 		obj.SetActive(false);
@@ -121,7 +124,7 @@ public static class SceneTable
 	}
 
 	// An inspector value of a private [SerializeField] field.
-	static void Set(object script, string field, object value)
+	internal static void Set(object script, string field, object value)
 	{
 		script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(script, value);
 	}
