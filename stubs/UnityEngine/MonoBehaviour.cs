@@ -85,7 +85,7 @@ namespace UnityEngine {
 
 		internal static void Wake(MonoBehaviour b) {
 			b.awoken = true;
-			if (!b.copied) Placeholders.Fill(b);
+			Placeholders.Fill(b);
 			Send(b, "Awake");
 			if (b.enabledFlag && Live(b)) Send(b, "OnEnable");
 		}

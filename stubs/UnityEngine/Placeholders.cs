@@ -33,7 +33,10 @@ namespace UnityEngine {
 	internal static class Placeholders {
 		static readonly List<object> chain = new List<object>();
 
+		// A copy of an object the scene made keeps its empty references; strings and arrays are never null in Unity.
+		static bool references;
 		internal static void Fill(MonoBehaviour b) {
+			references = !b.copied;
 			if (!Serialized.Engine(b.GetType())) Fill((object)b);
 		}
 		static void Fill(object o) {
@@ -51,6 +54,7 @@ namespace UnityEngine {
 			if (t == typeof(string)) return "";
 			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
+			if (!references && typeof(Object).IsAssignableFrom(t)) return null;
 			object met = chain.FirstOrDefault(t.IsInstanceOfType);
 			if (met != null) return met;
 			if (t == typeof(GameObject)) return GameObject.Placeholder(name, null);

@@ -39,7 +39,10 @@ public class CollectionTests
 		Play.Send("KumaListManager", "LeaderButton");
 		Play.Until(() => Me().Leader == 2);
 		EngineHost.LoadScene("Mypage");
-		Play.Until(() => (UnityEngine.Object.FindObjectOfType(typeof(MypageRankingRow)) as MypageRankingRow)?.imageLeader.sprite == Resources.Load<Sprite>("KumaList/2"));
+		// The rows are made with the remaining time; the player's own row is in the friend panel, shown or not.
+		Play.Until(() => Play.Shown("textRemainTime") != "");
+		var ownRow = GameObject.Find("FriendRankingPanel/RankingContent/" + Me().Id).GetComponent<MypageRankingRow>();
+		Assert.Equal(Resources.Load<Sprite>("KumaList/2"), ownRow.imageLeader.sprite);
 	}
 
 	[Fact]
