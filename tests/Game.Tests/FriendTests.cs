@@ -93,7 +93,7 @@ public class FriendTests
 		Play.Until(() => Play.Shown("WarningText") == "※不適切な単語・文字が使用されています");
 		Type("username", "花子");
 		Play.Send("NameChangeManager", "NameChangeButton");
-		Play.Until(() => Play.Shown("WarningText") == null);
+		Play.Until(() => EngineHost.FindActive("DecideButton") == null);
 		Open("NameChange");
 		Play.Until(() => Play.Shown("Placeholder") == "花子");
 	}
@@ -105,7 +105,7 @@ public class FriendTests
 		Open("MyCommentChange");
 		Type("mycomment", "よろしく");
 		Play.Send("MyCommentChangeManager", "CommentChangeButton");
-		Play.Until(() => Play.Shown("WarningText") == null);
+		Play.Until(() => EngineHost.FindActive("DecideButton") == null);
 		Open("MyCommentChange");
 		Play.Until(() => Play.Shown("Placeholder") == "よろしく");
 	}
@@ -164,7 +164,7 @@ public class FriendTests
 	{
 		NewUser("Rika");
 		Redeem("KUMAKAN5");
-		Play.Until(() => Play.Shown("WarningText") == null);
+		Play.Until(() => EngineHost.FindActive("DecideButton") == null);
 		Open("Gift");
 		Play.Until(() => EngineHost.ShownTexts().Any(t => t.Contains("シリアルコード特典\nくま缶×5")));
 	}
@@ -174,7 +174,7 @@ public class FriendTests
 	{
 		NewUser("Saki");
 		Redeem("coin500");
-		Play.Until(() => Play.Shown("WarningText") == null);
+		Play.Until(() => EngineHost.FindActive("DecideButton") == null);
 		NewUser("Tomo");
 		Redeem("coin500");
 		Play.Until(() => Play.Shown("WarningText") == "既に使用されています。");

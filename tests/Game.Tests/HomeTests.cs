@@ -73,12 +73,12 @@ public class HomeTests
 		Score(jiro, 9500, 0, 40);
 		Call(taro, "friend_search.php", "offer=1&target_id=" + jiro.Id, "{\"comment\":\"\"}");
 		Home();
-		Play.Until(() => Play.Shown("CoinNumText") == "40" && Play.Shown("FriendBikkuriImage/FriendBikkuriText") != null);
+		// Each count and badge comes with its own request.
+		Play.Until(() => Play.Shown("CoinNumText") == "40" && Play.Shown("FriendBikkuriImage/FriendBikkuriText") != null
+			&& Play.Shown("GiftBikkuriImage/GiftBikkuriText") != null && Play.Shown("OshiraseBikkuriImage/OshiraseBikkuriText") != null
+			&& Play.Shown("ForUnlockManiac/textForUnlockManiac") == "マニアック解禁まであと500点");
 		Assert.Equal("5", Play.Shown("HeartNumText"));
 		Assert.Equal("0", Play.Shown("KumakanNumText"));
-		Assert.Equal("マニアック解禁まであと500点", Play.Shown("ForUnlockManiac/textForUnlockManiac"));
-		Assert.NotNull(Play.Shown("GiftBikkuriImage/GiftBikkuriText"));
-		Assert.NotNull(Play.Shown("OshiraseBikkuriImage/OshiraseBikkuriText"));
 	}
 
 	[Fact]
