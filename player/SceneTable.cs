@@ -12,7 +12,6 @@ public static class SceneTable
 	{
 		["Splash"] = new[] { typeof(SplashManager) },
 		["Top"] = new[] { typeof(ButtonSound) },
-		["Resistration"] = new Type[0],
 		["Error"] = new[] { typeof(ErrorManager) },
 		["Mypage"] = new[] { typeof(ButtonSound) },
 		["HeartBuy"] = new[] { typeof(HeartBuyManager), typeof(HCKPanelManager) },
@@ -23,18 +22,24 @@ public static class SceneTable
 		["Gacha"] = new[] { typeof(gachaAnime) },
 		["Gacha_rare"] = new[] { typeof(gachaAnime) },
 		["FriendList"] = new[] { typeof(FriendManager) },
-		["FriendSearch"] = new[] { typeof(FriendSearchManager) },
 		["Gift"] = new[] { typeof(GiftManager), typeof(HCKPanelManager) },
-		["MyCommentChange"] = new[] { typeof(MyCommentChangeManager) },
-		["NameChange"] = new[] { typeof(NameChangeManager) },
 		["Setting"] = new[] { typeof(SettingManager) },
 		["Instruction"] = new[] { typeof(InstructionManager) },
 		["InheritingIDOutput"] = new[] { typeof(InheritingIDOutputManager) },
 		["InheritingIDInput"] = new[] { typeof(InheritingIDInputManager) },
-		["InputSerialCode"] = new[] { typeof(InputSerialCodeManager) },
 		["Mission"] = new[] { typeof(MissionManager) },
 		["KumaList"] = new Type[0],
 		["UnitList"] = new Type[0],
+	};
+
+	// Screens with a text field the player types into (`field.set_text value`): the script and its field.
+	static readonly Dictionary<string, (Type script, string field)> Forms = new Dictionary<string, (Type, string)>
+	{
+		["Resistration"] = (typeof(ResistrationManager), "username"),
+		["FriendSearch"] = (typeof(FriendSearchManager), "SearchID"),
+		["NameChange"] = (typeof(NameChangeManager), "username"),
+		["MyCommentChange"] = (typeof(MyCommentChangeManager), "mycomment"),
+		["InputSerialCode"] = (typeof(InputSerialCodeManager), "username"),
 	};
 
 	public static void Build(string scene)
@@ -42,6 +47,11 @@ public static class SceneTable
 		// The prefab GlobalParam shows when sales are stopped: its script, with the caption inside it.
 		var disabled = Resources.Load<GameObject>("Common/CanvasPurchaseDisabled").GetComponent<CanvasPurchaseDisabled>();
 		Set(disabled, "textCaption", disabled.transform.Find("textCaption").GetComponent<UnityEngine.UI.Text>());
+		if (Forms.TryGetValue(scene, out var form))
+		{
+			Add(form.script, script => Set(script, form.field, Field(form.field)));
+			return;
+		}
 		switch (scene)
 		{
 			case "Main":
@@ -49,18 +59,6 @@ public static class SceneTable
 				return;
 			case "Tutorial":
 				MainScene.BuildTutorial();
-				return;
-			case "FriendSearch":
-				Add<FriendSearchManager>(m => Set(m, "SearchID", Field("SearchID")));
-				return;
-			case "NameChange":
-				Add<NameChangeManager>(m => Set(m, "username", Field("username")));
-				return;
-			case "MyCommentChange":
-				Add<MyCommentChangeManager>(m => Set(m, "mycomment", Field("mycomment")));
-				return;
-			case "InputSerialCode":
-				Add<InputSerialCodeManager>(m => Set(m, "username", Field("username")));
 				return;
 			case "InheritingIDOutput":
 				Field("Passcode1");
@@ -79,12 +77,6 @@ public static class SceneTable
 			case "Top":
 				Add<TopManager>(t => t.seFileName = new[] { "1" });
 				Add<titleKuma>(t => t.gameObject.AddComponent<Rigidbody>());
-				break;
-			case "Resistration":
-				// The name field the player types into.
-				var username = new GameObject("username");
-				username.AddComponent<UnityEngine.UI.Text>();
-				Add<ResistrationManager>(r => Set(r, "username", username));
 				break;
 			case "KumaList":
 				// A model for each unit of the server's master list, in list order.
@@ -109,13 +101,18 @@ public static class SceneTable
 	// Adds the script with its inspector values set before its Awake, as a scene file would.
 	internal static void Add<T>(Action<T> setup) where T : Component
 	{
-		var obj = new GameObject(typeof(T).Name);
+		Add(typeof(T), script => setup((T)script));
+	}
+
+	static void Add(Type type, Action<Component> setup)
+	{
+		var obj = new GameObject(type.Name);
 		obj.SetActive(false);
-		setup(obj.AddComponent<T>());
+		setup(obj.AddComponent(type));
 		obj.SetActive(true);
 	}
 
-	// An input field's text, which the player types into (`name.set_text value`).
+	// An input field's text, which the player types into.
 	static GameObject Field(string name)
 	{
 		var field = new GameObject(name);
