@@ -12,33 +12,46 @@ public static class SceneTable
 	{
 		["Splash"] = new[] { typeof(SplashManager) },
 		["Top"] = new[] { typeof(ButtonSound) },
-		["Resistration"] = new Type[0],
 		["Error"] = new[] { typeof(ErrorManager) },
-		["Mypage"] = new[] { typeof(MypageManager), typeof(ButtonSound) },
+		["Mypage"] = new[] { typeof(ButtonSound) },
 		["HeartBuy"] = new[] { typeof(HeartBuyManager), typeof(HCKPanelManager) },
 		["CoinBuy"] = new[] { typeof(CoinBuyManager), typeof(HCKPanelManager) },
 		["KumakanBuy"] = new[] { typeof(KumakanBuyManager) },
 		["AdditiveKumakanBuy"] = new[] { typeof(KumakanBuyManager) },
-		["GachaBuy"] = new[] { typeof(GachaBuyManager) },
+		["GachaBuy"] = new[] { typeof(GachaBuyManager), typeof(HCKPanelManager) },
 		["Gacha"] = new[] { typeof(gachaAnime) },
 		["Gacha_rare"] = new[] { typeof(gachaAnime) },
 		["FriendList"] = new[] { typeof(FriendManager) },
-		["FriendSearch"] = new[] { typeof(FriendSearchManager) },
-		["Gift"] = new[] { typeof(GiftManager) },
-		["MyCommentChange"] = new[] { typeof(MyCommentChangeManager) },
-		["NameChange"] = new[] { typeof(NameChangeManager) },
+		["Gift"] = new[] { typeof(GiftManager), typeof(HCKPanelManager) },
 		["Setting"] = new[] { typeof(SettingManager) },
 		["Instruction"] = new[] { typeof(InstructionManager) },
 		["InheritingIDOutput"] = new[] { typeof(InheritingIDOutputManager) },
 		["InheritingIDInput"] = new[] { typeof(InheritingIDInputManager) },
-		["InputSerialCode"] = new[] { typeof(InputSerialCodeManager) },
 		["Mission"] = new[] { typeof(MissionManager) },
-		["KumaList"] = new[] { typeof(KumaListManager) },
-		["UnitList"] = new[] { typeof(UnitListManager) },
+		["KumaList"] = new Type[0],
+		["UnitList"] = new Type[0],
+	};
+
+	// Screens with a text field the player types into (`field.set_text value`): the script and its field.
+	static readonly Dictionary<string, (Type script, string field)> Forms = new Dictionary<string, (Type, string)>
+	{
+		["Resistration"] = (typeof(ResistrationManager), "username"),
+		["FriendSearch"] = (typeof(FriendSearchManager), "SearchID"),
+		["NameChange"] = (typeof(NameChangeManager), "username"),
+		["MyCommentChange"] = (typeof(MyCommentChangeManager), "mycomment"),
+		["InputSerialCode"] = (typeof(InputSerialCodeManager), "username"),
 	};
 
 	public static void Build(string scene)
 	{
+		// The prefab GlobalParam shows when sales are stopped: its script, with the caption inside it.
+		var disabled = Resources.Load<GameObject>("Common/CanvasPurchaseDisabled").GetComponent<CanvasPurchaseDisabled>();
+		Set(disabled, "textCaption", disabled.transform.Find("textCaption").GetComponent<UnityEngine.UI.Text>());
+		if (Forms.TryGetValue(scene, out var form))
+		{
+			Add(form.script, script => Set(script, form.field, Field(form.field)));
+			return;
+		}
 		switch (scene)
 		{
 			case "Main":
@@ -47,6 +60,14 @@ public static class SceneTable
 			case "Tutorial":
 				MainScene.BuildTutorial();
 				return;
+			case "InheritingIDOutput":
+				Field("Passcode1");
+				Field("Passcode2");
+				break;
+			case "InheritingIDInput":
+				Field("IDcode");
+				Field("Passcode");
+				break;
 			case "Result":
 				MainScene.BuildResult();
 				return;
@@ -57,11 +78,20 @@ public static class SceneTable
 				Add<TopManager>(t => t.seFileName = new[] { "1" });
 				Add<titleKuma>(t => t.gameObject.AddComponent<Rigidbody>());
 				break;
-			case "Resistration":
-				// The name field the player types into.
-				var username = new GameObject("username");
-				username.AddComponent<UnityEngine.UI.Text>();
-				Add<ResistrationManager>(r => Set(r, "username", username));
+			case "KumaList":
+				// A model for each unit of the server's master list, in list order.
+				Add<KumaListManager>(k => Set(k, "Kuma3D", Enumerable.Range(1, 12).Select(i => GameObject.Find("Kuma3D/c" + i)).ToArray()));
+				break;
+			case "UnitList":
+				// The scroll view inside its frame, and the detail texts in the order the manager fills them.
+				string[] details = { "UnitNameText", "UnitLevelText", "UnitScoreText", "UnitCoinText", "UnitExplainText", "UnitSkillText", "UnitBonusText" };
+				Add<UnitListManager>(u => {
+					Set(u, "scrollRect", GameObject.Find("UnitListFrame/UnitListScroll").GetComponent<UnityEngine.UI.ScrollRect>());
+					Set(u, "textDetail", details.Select(d => GameObject.Find(d).GetComponent<UnityEngine.UI.Text>()).ToArray());
+				});
+				break;
+			case "Mypage":
+				MypageScene.Build();
 				break;
 		}
 		if (!Scripts.TryGetValue(scene, out var scripts)) throw new ArgumentException("no scene " + scene);
@@ -69,16 +99,29 @@ public static class SceneTable
 	}
 
 	// Adds the script with its inspector values set before its Awake, as a scene file would.
-	static void Add<T>(Action<T> setup) where T : Component
+	internal static void Add<T>(Action<T> setup) where T : Component
 	{
-		var obj = new GameObject(typeof(T).Name);
+		Add(typeof(T), script => setup((T)script));
+	}
+
+	static void Add(Type type, Action<Component> setup)
+	{
+		var obj = new GameObject(type.Name);
 		obj.SetActive(false);
-		setup(obj.AddComponent<T>());
+		setup(obj.AddComponent(type));
 		obj.SetActive(true);
 	}
 
+	// An input field's text, which the player types into.
+	static GameObject Field(string name)
+	{
+		var field = new GameObject(name);
+		field.AddComponent<UnityEngine.UI.Text>();
+		return field;
+	}
+
 	// An inspector value of a private [SerializeField] field.
-	static void Set(object script, string field, object value)
+	internal static void Set(object script, string field, object value)
 	{
 		script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(script, value);
 	}
