@@ -113,7 +113,12 @@ public class RoundTests
 		int score = GlobalManager.resultData.score;
 		Assert.True(score > 0);
 		Play.Until(() => Play.Shown("textScore") == score.ToString("#,0"));
-		Assert.Equal(score, User().WeeklyScore[0]);
+		Play.Until(() => EngineHost.FindActive("ResultPanelHighScore") != null);
+		Play.Send("ResultPanelHighScore", "Close");
+		Play.Until(() => EngineHost.FindActive("ResultPanelUI") != null);
+		var row = "AroundRankingPanel/RankingContent/" + User().Id + "/textScore";
+		Play.Send("ResultPanelUI", "LoadLevel", "Mypage");
+		Play.Until(() => Play.Shown(row) == score.ToString());
 	}
 
 	[Fact]
