@@ -15,19 +15,18 @@ public static class Sound {
 	static Dictionary<string, AudioClip> dicSe = new Dictionary<string, AudioClip>();
 
 	static AudioSource sourceBgm;
-	static List<AudioSource> listSourceSe = new List<AudioSource>();
+	static AudioSource sourceSe;
 
 	// "Sound" オブジェクトを用意する
-	static GameObject GetObject(){
+	static void PrepareObject(){
 		if (sourceBgm == null) {
 			GameObject obj = new GameObject("Sound");
 			Object.DontDestroyOnLoad(obj);
 			sourceBgm = obj.AddComponent<AudioSource>();
 			sourceBgm.loop = true;
 			sourceBgm.mute = !GetActiveBGM();
-			listSourceSe.Clear();
+			sourceSe = obj.AddComponent<AudioSource>();
 		}
-		return sourceBgm.gameObject;
 	}
 
 	public static void LoadBgm(string _key, string _fileName){
@@ -42,7 +41,7 @@ public static class Sound {
 		if (!dicBgm.ContainsKey(_key)) {
 			return false;
 		}
-		GetObject();
+		PrepareObject();
 		sourceBgm.Stop();
 		sourceBgm.clip = dicBgm[_key];
 		sourceBgm.Play();
@@ -50,42 +49,31 @@ public static class Sound {
 	}
 
 	public static void StopBgm(){
-		GetObject();
+		PrepareObject();
 		sourceBgm.Stop();
 	}
 
-	// _channel が -1 なら重ねて鳴らし、0 以上ならそのチャンネルの音を止めて鳴らす
+	// SE は重ねて鳴らす (呼び出し元のチャンネル指定はどれも -1)
 	public static bool PlaySe(string _key, int _channel = -1){
 		if (!dicSe.ContainsKey(_key) || !GetActiveSE()) {
 			return false;
 		}
-		GameObject obj = GetObject();
-		int index = _channel < 0 ? 0 : _channel;
-		while (listSourceSe.Count <= index) {
-			listSourceSe.Add(obj.AddComponent<AudioSource>());
-		}
-		if (_channel < 0) {
-			listSourceSe[index].PlayOneShot(dicSe[_key]);
-		} else {
-			listSourceSe[index].Stop();
-			listSourceSe[index].clip = dicSe[_key];
-			listSourceSe[index].Play();
-		}
+		PrepareObject();
+		sourceSe.PlayOneShot(dicSe[_key]);
 		return true;
 	}
 
 	// 設定の BGM オフに合わせて鳴らす / 止める
 	public static void ToggleActiveBGM(bool _active){
-		GetObject();
+		PrepareObject();
 		sourceBgm.mute = !_active;
 	}
 
 	// SE は設定のオフフラグを毎回見るので、鳴っている SE だけ止める
 	public static void SetActiveSE(bool _active){
 		if (!_active) {
-			foreach (AudioSource source in listSourceSe) {
-				source.Stop();
-			}
+			PrepareObject();
+			sourceSe.Stop();
 		}
 	}
 
@@ -98,7 +86,7 @@ public static class Sound {
 	}
 
 	public static void ChangeBGMPitch(float _pitch){
-		GetObject();
+		PrepareObject();
 		sourceBgm.pitch = _pitch;
 	}
 }
