@@ -1,7 +1,7 @@
 // The start's scene table: the Main and Tutorial scenes, the cube round's objects, and the Result scene.
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using static SceneTable;
 
 public static class MainScene
 {
@@ -154,11 +154,5 @@ public static class MainScene
 		var p = Inactive(panel);
 		Set(manager, panel, p);
 		return texts.Select(n => Child(n, p.transform).AddComponent<Text>()).ToArray();
-	}
-
-	// An inspector value, public or [SerializeField].
-	static void Set(object script, string field, object value)
-	{
-		script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(script, value);
 	}
 }

@@ -22,7 +22,7 @@ public static class SceneTable
 		["Gacha"] = new[] { typeof(gachaAnime) },
 		["Gacha_rare"] = new[] { typeof(gachaAnime) },
 		["FriendList"] = new[] { typeof(FriendManager) },
-		["Gift"] = new[] { typeof(GiftManager), typeof(HCKPanelManager) },
+		["Gift"] = new[] { typeof(HCKPanelManager) },
 		["Setting"] = new[] { typeof(SettingManager) },
 		["Instruction"] = new[] { typeof(InstructionManager) },
 		["InheritingIDOutput"] = new[] { typeof(InheritingIDOutputManager) },
@@ -92,6 +92,15 @@ public static class SceneTable
 				break;
 			case "Mypage":
 				MypageScene.Build();
+				break;
+			case "Gift":
+				// The row GiftManager copies, kept out of the scene: its own button sends the row's index to CheckButton.
+				var prefabs = new GameObject("Prefabs");
+				prefabs.SetActive(false);
+				var rowButton = prefabs.transform.Find("GiftRow/Button").GetComponent<GiftButtonScript>();
+				rowButton.gameObjectName = "GiftManager";
+				rowButton.functionName = "CheckButton";
+				Add<GiftManager>(g => g.buttonPrefab = rowButton.transform.parent.gameObject);
 				break;
 		}
 		if (!Scripts.TryGetValue(scene, out var scripts)) throw new ArgumentException("no scene " + scene);

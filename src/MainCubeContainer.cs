@@ -1338,10 +1338,10 @@ public class MainCubeContainer : MonoBehaviour
     public void RandomDone(int _doneNum)
     {
         int num = 0;
-        for (int i = 0; i < _doneNum; i++)
+        for (int i = 0; i < _doneNum && MainStatics.animalManager.listAnimalOnCube.Count > 0; i++)
         {
-            // Range with an int upper bound excludes it, so rand is a valid index. The list must
-            // not be empty.
+            // Range with an int upper bound excludes it, so rand is a valid index. Picking stops
+            // once the cube is empty.
             int rand = UnityEngine.Random.Range(0, MainStatics.animalManager.listAnimalOnCube.Count);
             MainAnimal ma = MainStatics.animalManager.listAnimalOnCube[rand];
             int idx = ma.idxAnimal;

@@ -37,15 +37,14 @@ public static class Sound {
 		dicSe[_key] = Resources.Load(SE_PATH + _fileName, typeof(AudioClip)) as AudioClip;
 	}
 
-	public static bool PlayBgm(string _key){
+	public static void PlayBgm(string _key){
 		if (!dicBgm.ContainsKey(_key)) {
-			return false;
+			return;
 		}
 		PrepareObject();
 		sourceBgm.Stop();
 		sourceBgm.clip = dicBgm[_key];
 		sourceBgm.Play();
-		return true;
 	}
 
 	public static void StopBgm(){
@@ -54,13 +53,12 @@ public static class Sound {
 	}
 
 	// SE は重ねて鳴らす (呼び出し元のチャンネル指定はどれも -1)
-	public static bool PlaySe(string _key, int _channel = -1){
+	public static void PlaySe(string _key, int _channel = -1){
 		if (!dicSe.ContainsKey(_key) || !GetActiveSE()) {
-			return false;
+			return;
 		}
 		PrepareObject();
 		sourceSe.PlayOneShot(dicSe[_key]);
-		return true;
 	}
 
 	// 設定の BGM オフに合わせて鳴らす / 止める

@@ -1044,11 +1044,6 @@ namespace Tutorial_2
 				MainStatics.tutorialStep++;
 				break;
 				case Tutorial.SWIPE_EX:
-				if(tutorialWait > 0)
-				{
-					tutorialWait -= Time.deltaTime;
-					break;
-				}
 				ShowExplain(0);
 				MainStatics.tutorialStep++;
 				break;

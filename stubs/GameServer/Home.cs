@@ -55,7 +55,7 @@ public static partial class Server
 	static Dictionary<string, object> Config()
 	{
 		var c = new Dictionary<string, object> {
-			{ "app_version", "1_0_0" }, { "app_url", "http://game-server.example/app/" }, { "ad_debug", 0 }, { "gcm_project_id", "000000000000" },
+			{ "app_version", AppVersion }, { "app_url", "http://game-server.example/app/" }, { "ad_debug", 0 }, { "gcm_project_id", "000000000000" },
 			{ "purchase_public_key", "PURCHASE_PUBLIC_KEY" }, { "purchase_disable", NoPurchase ? 1 : 0 },
 		};
 		for (int i = 0; i < CoinProducts.Length; i++) {

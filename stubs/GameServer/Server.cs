@@ -17,6 +17,8 @@ public static partial class Server
 
 	// --no-purchase: sales stopped, check_purchase.php answers disabled; --maintenance: every endpoint answers -3
 	public static bool NoPurchase, Maintenance;
+	// --app-version V: the app version it hands out; a request naming another version answers -5 (update)
+	public static string AppVersion;
 	// users by unique_id
 	public static readonly Dictionary<string, User> Users = new Dictionary<string, User>();
 	// unit master, Units[no - 1] is unit no
@@ -40,6 +42,7 @@ public static partial class Server
 			Units.Clear();
 			NoPurchase = options != null && options.Contains("--no-purchase");
 			Maintenance = options != null && options.Contains("--maintenance");
+			AppVersion = options?.SkipWhile(o => o != "--app-version").Skip(1).FirstOrDefault() ?? "1_0_0";
 			day = DateTime.Today;
 			week = WeekStart();
 			MakeUnits();
@@ -88,7 +91,8 @@ public static partial class Server
 			}
 			try {
 				Roll();
-				body = Maintenance && name != "get_maintenance_status.php" ? "-3" : handler(new Req(ctx.Request));
+				var req = new Req(ctx.Request);
+				body = Maintenance && name != "get_maintenance_status.php" ? "-3" : req["version"] != null && req["version"] != AppVersion ? "-5" : handler(req);
 			} catch (Exception e) {
 				Console.Error.WriteLine(e);
 				body = "-1";

@@ -30,6 +30,7 @@ namespace UnityEngine {
 			Input.Reset();
 			Time.timeScale = 1;
 			Application.loadedLevelName = null;
+			AndroidJavaClass.PayNextPurchase(null);
 		}
 	}
 }

@@ -141,50 +141,13 @@ namespace UnityEngine {
 		}
 	}
 
+	// Only BoneDebug's gizmo code names it, and nothing draws gizmos: plain.
 	public struct Matrix4x4 {
-		float[] m;
-		float this[int r, int c] { get { return m == null ? (r == c ? 1 : 0) : m[r * 4 + c]; } }
-		Matrix4x4(float[] m) { this.m = m; }
-		public static Matrix4x4 identity { get { return new Matrix4x4(null); } }
-		internal static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) {
-			Vector3 x = q * new Vector3(s.x, 0, 0), y = q * new Vector3(0, s.y, 0), z = q * new Vector3(0, 0, s.z);
-			return new Matrix4x4(new[] { x.x, y.x, z.x, pos.x, x.y, y.y, z.y, pos.y, x.z, y.z, z.z, pos.z, 0, 0, 0, 1 });
-		}
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { m = TRS(pos, q, s).m; }
-		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) {
-			float[] r = new float[16];
-			for (int i = 0; i < 4; i++)
-				for (int j = 0; j < 4; j++)
-					for (int k = 0; k < 4; k++) r[i * 4 + j] += a[i, k] * b[k, j];
-			return new Matrix4x4(r);
-		}
-		public Vector3 MultiplyPoint3x4(Vector3 p) {
-			return new Vector3(this[0, 0] * p.x + this[0, 1] * p.y + this[0, 2] * p.z + this[0, 3],
-				this[1, 0] * p.x + this[1, 1] * p.y + this[1, 2] * p.z + this[1, 3], this[2, 0] * p.x + this[2, 1] * p.y + this[2, 2] * p.z + this[2, 3]);
-		}
-		// Gauss-Jordan elimination with partial pivoting.
-		public Matrix4x4 inverse {
-			get {
-				double[,] a = new double[4, 8];
-				for (int i = 0; i < 4; i++) { for (int j = 0; j < 4; j++) a[i, j] = this[i, j]; a[i, i + 4] = 1; }
-				for (int c = 0; c < 4; c++) {
-					int p = c;
-					for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
-					for (int j = 0; j < 8; j++) { double t = a[c, j]; a[c, j] = a[p, j]; a[p, j] = t; }
-					double d = a[c, c];
-					if (Math.Abs(d) < 1e-12) return new Matrix4x4(new float[16]);
-					for (int j = 0; j < 8; j++) a[c, j] /= d;
-					for (int r = 0; r < 4; r++) {
-						if (r == c) continue;
-						double f = a[r, c];
-						for (int j = 0; j < 8; j++) a[r, j] -= f * a[c, j];
-					}
-				}
-				float[] res = new float[16];
-				for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) res[i * 4 + j] = (float)a[i, j + 4];
-				return new Matrix4x4(res);
-			}
-		}
+		public static Matrix4x4 identity { get { return new Matrix4x4(); } }
+		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { }
+		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) { return a; }
+		public Vector3 MultiplyPoint3x4(Vector3 p) { return p; }
+		public Matrix4x4 inverse { get { return this; } }
 	}
 
 	public struct Rect {

@@ -149,7 +149,6 @@ namespace UnityEngine {
 			foreach (Action a in posted) Guard(a);
 			foreach (MonoBehaviour b in Behaviours())
 				if (!b.started && b.awoken && b.enabledFlag && Live(b)) { b.started = true; Send(b, "Start"); }
-			Physics.Move();
 			Each("Update");
 			foreach (Coroutine c in routines.ToList()) {
 				if (c.done) continue;

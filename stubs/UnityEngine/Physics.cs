@@ -64,8 +64,6 @@ namespace UnityEngine {
 	}
 
 	public static class Physics {
-		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
-
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, ~4); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) {
 			hitInfo = new RaycastHit();
@@ -75,20 +73,6 @@ namespace UnityEngine {
 				if (b.Hit(ray, maxDistance, out h) && (!any || h.distance < hitInfo.distance)) { hitInfo = h; any = true; }
 			}
 			return any;
-		}
-
-		// Velocity moves each body once a frame, gravity speeding it up.
-		internal static void Move() {
-			foreach (GameObject g in Loop.SceneObjects().Where(g => g.activeInHierarchy)) {
-				foreach (Rigidbody r in g.components.OfType<Rigidbody>()) {
-					if (r.useGravity) r.velocity += gravity * Time.deltaTime;
-					g.transform.position += r.velocity * Time.deltaTime;
-				}
-				foreach (Rigidbody2D r in g.components.OfType<Rigidbody2D>()) {
-					r.velocity = (Vector3)r.velocity + gravity * Time.deltaTime;
-					g.transform.position += (Vector3)r.velocity * Time.deltaTime;
-				}
-			}
 		}
 	}
 

@@ -55,7 +55,6 @@ namespace UnityEngine {
 		internal static int frames;
 		public static float timeScale = 1;
 		public static float deltaTime { get { return timeScale / 60f; } }
-		public static float time { get { return (float)now; } }
 		internal static void Advance() { frames++; now += deltaTime; }
 	}
 
@@ -139,7 +138,6 @@ namespace UnityEngine {
 
 	public static class Debug {
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void LogWarning(object message) { Console.WriteLine(message); }
 		public static void LogError(object message) { Console.WriteLine(message); }
 		public static void LogException(Exception exception) { Console.Error.WriteLine(exception); }
 	}

@@ -61,13 +61,7 @@ namespace UnityEngine {
 		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
-		internal Matrix4x4 localToWorldMatrix {
-			get {
-				Matrix4x4 m = Matrix4x4.TRS(localPosition, localRotation, localScale);
-				return parentTransform == null ? m : parentTransform.localToWorldMatrix * m;
-			}
-		}
-		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
+		public Matrix4x4 worldToLocalMatrix { get { return Matrix4x4.identity; } }
 
 		public void Rotate(Vector3 eulers) { Rotate(eulers.x, eulers.y, eulers.z); }
 		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) {

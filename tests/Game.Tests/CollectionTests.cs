@@ -66,7 +66,9 @@ public class CollectionTests
 		SendGift(1, 2, 200);
 		EngineHost.LoadScene("Gift");
 		Play.Until(() => Play.Shown("content/1/Text") == "シェア特典\nにんじんくま×3が届いています");
-		Play.Send("GiftManager", "CheckButton", 1);
+		// the row's own button, once it has started
+		EngineHost.Step();
+		EngineHost.FindActive("content/1/Button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 		Assert.Equal("Lv.1 → Lv.4", Play.Shown("CheckPanelLevelText"));
 		Play.Send("GiftManager", "CheckYesButton");
 		Play.Until(() => Play.Shown("ResultPanelLevelText") == "Lv.1 → Lv.4");

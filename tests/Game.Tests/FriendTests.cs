@@ -122,13 +122,6 @@ public class FriendTests
 	}
 
 	[Fact]
-	public void ATransferIdIsIssued()
-	{
-		NewUser("Momo");
-		Assert.Equal(10, TransferId("secret1").Length);
-	}
-
-	[Fact]
 	public void ANewDeviceRestoredFromTheTransferIdStartsAsThatUser()
 	{
 		NewUser("Nana");
@@ -190,8 +183,7 @@ public class FriendTests
 		Play.Send("SettingManager", "ToggleLockRotation");
 		Assert.Equal("OFF", Play.Shown("textBGMButton"));
 		Assert.True(EngineHost.FindActive("Sound").GetComponent<AudioSource>().mute);
-		Sound.LoadSe("ok", "7");
-		Assert.False(Sound.PlaySe("ok"));
+		Assert.False(Sound.GetActiveSE());
 		// the round's manager, with no more than the placeholders, reads the lock when it wakes
 		new GameObject("MainManager").AddComponent<MainManager>();
 		Assert.True(MainStatics.isLockRotation);

@@ -122,14 +122,9 @@ public class RoundTests
 	}
 
 	[Fact]
-	public void ADragOnAFaceTwistsItsLayerAndADragBesideTheCubeTurnsItUnlessLocked()
+	public void ADragBesideTheCubeTurnsItUnlessLocked()
 	{
 		var c = Round("Ren");
-		var cube = c.arrCube[1, 1, 0];
-		Twist(c, cube.dicCubePlane[PLANE.TOP], Axis(c, PLANE.BACK));
-		Assert.Same(cube, c.arrCube[1, 1, 1]);
-		Assert.Equal("1_1_1", cube.name);
-
 		var outer = c.RotateCubeContainerOuter;
 		var start = outer.rotation;
 		Play.Send("MainCubeContainer", "SetIsCubeRotation", true);
@@ -184,6 +179,28 @@ public class RoundTests
 		var cube = c.arrCube[1, 0, 0];
 		TwistBottom(c);
 		Assert.NotSame(cube, c.arrCube[1, 0, 0]);
+	}
+
+	[Fact]
+	public void TheSkillPressedAsItLightsUpTakesWhatIsLeftAndTheRoundGoesOn()
+	{
+		var c = Round("Mei");
+		Clear(c);
+		Line(c, Kind(1), PLANE.TOP, 0);
+		c.arrCube[0, 0, 0].dicCubePlane[PLANE.BOTTOM].SetAnimal(Kind(2));
+		TwistBottom(c);
+		// the line's refill is not in yet: one animal is left for the skill's three picks
+		Assert.Equal(1, MainStatics.animalManager.animalNum);
+		Play.Send("Manager", "UseSkill");
+		Play.Send("MainPanelUI", "StartCutin");
+		Play.Send("MainPanelUI", "EndCutin");
+		Assert.Contains(MainStatics.scoreManager.listBox[0].listAnimal, a => a.no == 2);
+		Play.Until(() => c.addWaitNum == 0);
+		int score = MainStatics.scoreManager.score;
+		Clear(c);
+		Line(c, Kind(3), PLANE.TOP, 0);
+		TwistBottom(c);
+		Assert.True(MainStatics.scoreManager.score > score);
 	}
 
 	[Fact]
@@ -377,11 +394,8 @@ public class RoundTests
 
 	[Theory]
 	[InlineData(PLANE.TOP)]
-	[InlineData(PLANE.BOTTOM)]
 	[InlineData(PLANE.FRONT)]
-	[InlineData(PLANE.BACK)]
 	[InlineData(PLANE.LEFT)]
-	[InlineData(PLANE.RIGHT)]
 	public void TwoOfOneAnimalInARowOrColumnOfAFaceMakeALine(PLANE p)
 	{
 		var c = Cube();

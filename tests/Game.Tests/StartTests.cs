@@ -23,14 +23,14 @@ public class StartTests
 		Play.Begin("Top");
 		Play.Send("TopManager", "StartButton");
 		Play.UntilScene("Resistration");
-		Assert.StartsWith("gcm-", PlayerPrefs.GetString("deviceToken"));
+		Assert.NotEqual("", PlayerPrefs.GetString("deviceToken"));
 	}
 
 	[Fact]
 	public void RegisteringStoresTheHashAndLoadsTheHomePage()
 	{
 		Play.Register("Taro");
-		Assert.Equal(40, PlayerPrefs.GetString("userHash").Length);
+		Assert.Contains(GameServer.Server.Users.Values, u => u.Name == "Taro" && u.Hash == PlayerPrefs.GetString("userHash"));
 	}
 
 	[Fact]
@@ -55,8 +55,22 @@ public class StartTests
 		{
 			Play.Send("TopManager", "StartButton");
 			Play.UntilScene("Error");
-			Play.Until(() => Play.Shown("ErrorText")?.Contains("\n") == true);
+			Play.Until(() => Play.Shown("ErrorText") == "ただいまメンテナンス中です\nしばらくお待ちください\n");
 		}
 		finally { GameServer.Server.Maintenance = false; }
+	}
+
+	[Fact]
+	public void AnotherAppVersionOnTheServerShowsTheUpdateScreen()
+	{
+		GameServer.Server.AppVersion = "1_0_1";
+		try
+		{
+			Play.Register("Kenta");
+			Play.UntilScene("Error");
+			Play.Until(() => Play.Shown("ErrorText") == "\n新しいバージョンのアプリが\nリリースされています。");
+			Assert.NotNull(EngineHost.FindActive("VersionUpButtonObj"));
+		}
+		finally { GameServer.Server.AppVersion = "1_0_0"; }
 	}
 }

@@ -1,17 +1,14 @@
 // Stand-in for the WebViewObject plug-in (the device's web view). It shows no page: it records the
-// object named to take the page's messages, the URL and whether it is shown, and logs
-// the URL and the visibility.
+// URL and whether it is shown, and logs them.
 using UnityEngine;
 
 public class WebViewObject : MonoBehaviour
 {
-	public string callbackName { get; private set; }
 	public string url { get; private set; }
 	public bool isVisible { get; private set; }
 
 	public void Init(string name, string userAgent)
 	{
-		callbackName = name;
 	}
 
 	public void SetMargins(int left, int top, int right, int bottom)

@@ -10,7 +10,6 @@ namespace GoogleMobileAds.Android
         private IAdListener listener;
 
         public string AdUnitId { get; protected set; }
-        public bool IsLoaded { get; private set; }
         public bool IsShown { get; protected set; }
 
         internal AndroidAdClient(IAdListener listener)
@@ -20,7 +19,6 @@ namespace GoogleMobileAds.Android
 
         public void LoadAd(AdRequest request)
         {
-            IsLoaded = true;
             listener.FireAdLoaded();
         }
     }

@@ -2,19 +2,10 @@
 namespace GoogleMobileAds.Api
 {
     /// <summary>
-    /// Size of a banner in dp.
+    /// Size of a banner; there is no ad service here to read it.
     /// </summary>
     public class AdSize
     {
-        public static readonly AdSize Banner = new AdSize(320, 50);
-
-        private int width;
-        private int height;
-
-        public AdSize(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
+        public static readonly AdSize Banner = new AdSize();
     }
 }
