@@ -951,14 +951,14 @@ public class MypageManager : MonoBehaviour {
             return;
         }
         // The open panel decides which list is searched and where to go: friend rows go to
-        // FriendList with jump 1, others to FriendSearch with jump 2. The check follows the order
+        // FriendList with jump 3, others to FriendSearch with jump 2. The check follows the order
         // written, so only the first active panel is used.
         if(friendRankingContent.parent.gameObject.activeSelf){
             foreach (object val in listFriendRanking){
                 Dictionary<string, object> dicRow = (Dictionary<string, object>)val;
                 long user_id = (long)dicRow["user_id"];
                 if(user_id.ToString() == id.ToString()){
-                    GlobalParam.GetInstance().FriendListJump = 1;
+                    GlobalParam.GetInstance().FriendListJump = 3;
                     GlobalParam.GetInstance().FriendListJumpID = id;
                     Application.LoadLevel("FriendList");
                 }
@@ -969,7 +969,7 @@ public class MypageManager : MonoBehaviour {
                 Dictionary<string, object> dicRow = (Dictionary<string, object>)val;
                 long user_id = (long)dicRow["user_id"];
                 if(user_id.ToString() == id.ToString()){
-                    GlobalParam.GetInstance().FriendListJump = 1;
+                    GlobalParam.GetInstance().FriendListJump = 3;
                     GlobalParam.GetInstance().FriendListJumpID = id;
                     Application.LoadLevel("FriendList");
                 }

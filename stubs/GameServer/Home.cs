@@ -26,9 +26,11 @@ public static partial class Server
 		Endpoints["gift_page.php"] = Session((r, u) => Lines(0, Enc(u, u.Gifts.Select(g => new {
 			id = g.Id, description = g.Reason, item_type = g.Type, item_no = g.No, item_num = g.Num, target_nickname = g.From }).ToList()),
 			u.Gifts.Count, Enc(u, GiftReasons), Enc(u, UnitMaster()), Enc(u, OwnedUnits(u)), LevelOverGold));
+		// status 1: the users asking me, 4: the users I asked, else my friends
 		Endpoints["friend_list.php"] = Session((r, u) => {
-			var list = (r["status"] == "1" ? u.FriendRequests : u.Friends).Select(ById).Where(f => f != null).ToList();
-			return Lines(0, Enc(u, list.Select(f => new { user_id = f.Id, nickname = f.Name, mycomment = f.Comment, leader = f.Leader }).ToList()), list.Count);
+			var ids = r["status"] == "1" ? u.FriendRequests : r["status"] == "4" ? Users.Values.Where(o => o.FriendRequests.Contains(u.Id)).Select(o => o.Id) : u.Friends;
+			var list = ids.Select(ById).Where(f => f != null).ToList();
+			return Lines(0, Enc(u, list.Select(f => new { user_id = f.Id, nickname = f.Name, mycomment = f.Comment, score = f.BestScore[0], leader = f.Leader }).ToList()), list.Count);
 		});
 		Endpoints["get_weekly_ranking.php"] = Session(Ranking);
 		Endpoints["heart_send.php"] = Session(HeartSend);

@@ -162,6 +162,24 @@ public class HomeTests
 	}
 
 	[Fact]
+	public void TheFriendListShowsTheListItWasOpenedForWithThePlayersDetail()
+	{
+		var jiro = Player("Jiro");
+		var (taro, hanako) = Friends();
+		Call(jiro, "friend_search.php", "offer=1&target_id=" + taro.Id, "{\"comment\":\"\"}");
+		Home();
+		Play.Send("MypageManager", "DetailButtonCheck", hanako.Id);
+		Play.Until(() => Play.Shown("FriendDetail/NameText") == "Hanako");
+		Assert.Equal("Hanako", Play.Shown("FriendListContent/" + hanako.Id + "/NameText"));
+		// the search screen on a player asking me opens the list of those asking me
+		GlobalParam.GetInstance().FriendListJump = 2;
+		GlobalParam.GetInstance().FriendListJumpID = jiro.Id;
+		Application.LoadLevel("FriendSearch");
+		Play.Until(() => Application.loadedLevelName == "FriendList" && Play.Shown("FriendDetail/NameText") == "Jiro");
+		Assert.Null(Play.Shown("FriendListContent/" + hanako.Id + "/NameText"));
+	}
+
+	[Fact]
 	public void PopupsAndNoticesOpenInTheWebViewAndCloseOnItsMessage()
 	{
 		Player("Taro");
