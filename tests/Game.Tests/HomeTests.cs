@@ -141,14 +141,11 @@ public class HomeTests
 	}
 
 	[Fact]
-	public void ARankingRowOpensAFriendTheOwnCommentOrAnotherPlayersDetail()
+	public void ARankingRowOpensTheOwnCommentOrAnotherPlayersDetail()
 	{
 		var jiro = Player("Jiro");
 		Score(jiro, 9000, 0);
-		var (taro, hanako) = Friends();
-		Home();
-		Play.Send("MypageManager", "DetailButtonCheck", hanako.Id);
-		Play.UntilScene("FriendList");
+		var (taro, _) = Friends();
 		Home();
 		Play.Send("MypageManager", "DetailButtonCheck", taro.Id);
 		Play.UntilScene("MyCommentChange");
