@@ -207,9 +207,10 @@ public class GlobalParam : MonoBehaviour {
             decrypt , 
             System.Security.Cryptography.CryptoStreamMode.Read);
     
-        cs.CopyTo( new System.IO.MemoryStream( buf ) );
+        var plain = new System.IO.MemoryStream( buf );
+        cs.CopyTo( plain );
         
-        return System.Text.Encoding.UTF8.GetString(buf);
+        return System.Text.Encoding.UTF8.GetString( buf, 0, (int)plain.Position );
     }
     
     // WWWから取得したデータから進行を管理する情報のみ取り出し

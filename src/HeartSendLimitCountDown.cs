@@ -6,7 +6,7 @@ public class HeartSendLimitCountDown : MonoBehaviour {
     public float limitTime;
 
     // アプリが落ちた時間を保持
-    private System.DateTime timeBackground;
+    private System.DateTime timeBackground = System.DateTime.Now;
 
     // ディセーブル生成時の時間
     public System.DateTime timeDisable;

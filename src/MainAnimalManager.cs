@@ -120,11 +120,11 @@ public class MainAnimalManager : MonoBehaviour {
 
 			int loopProtect = 100;
 
-			// Random picks can repeat a kind, so listIdx may hold duplicates; the counter caps the
-			// loop at about 100 draws.
+			// A kind already in listIdx, the leader included, is not added twice; the counter caps
+			// the loop at about 100 draws.
 			while (listIdx.Count < MainStatics.defaultSetKind) {
 				int idx = UnityEngine.Random.Range (0, listObjAnimal.Count);
-				if(idx != this.idxLeaderAnimal){
+				if(!listIdx.Contains(idx)){
 					listIdx.Add (idx);
 				}
 				loopProtect--;
@@ -142,9 +142,9 @@ public class MainAnimalManager : MonoBehaviour {
 
 
 
-			// Each kind may fill at most this many slots; with 7 slots and 3 kinds it is ceil(7/3)
-			// = 3.
-			int hikisetsu = Mathf.CeilToInt((float)MainStatics.defaultSetPair / MainStatics.defaultSetKind); // 切り上げ
+			// Each kind drawn may fill at most this many slots; with 7 slots and 3 kinds it is
+			// ceil(7/3) = 3.
+			int hikisetsu = Mathf.CeilToInt((float)MainStatics.defaultSetPair / listIdx.Count); // 切り上げ
 			
 
 			for (int i = 1; i < MainStatics.defaultSetPair; i++) {
@@ -152,10 +152,9 @@ public class MainAnimalManager : MonoBehaviour {
 				arrIdx [i] = listIdx[ranIdx];
 
 				int count = 0;
-				// Unfilled slots still hold 0, so while filling, kind 0 is counted more than once
-				// toward its cap.
-				foreach(int idx in arrIdx){
-					if(idx == listIdx[ranIdx]){
+				// Only the slots filled so far count toward the cap.
+				for(int j = 0; j <= i; j++){
+					if(arrIdx[j] == listIdx[ranIdx]){
 						count++;
 					}
 				}

@@ -110,7 +110,7 @@ public class MainCube : MonoBehaviour {
 
 		// 無視リストがなかったら通常で描画
 		if (_listIdxIgnore.Count == 0) {
-			arrMainPlane[(int)_plane].SetAnimal();
+			SetAnimal(_plane);
 			return;
 		}
 

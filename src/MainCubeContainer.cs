@@ -128,7 +128,11 @@ public class MainCubeContainer : MonoBehaviour
             // seen on the screen plane.
             Vector2 dirMouse = (Input.mousePosition - touchPos).normalized;
             //回転軸の左右判定用
-            if (angleUp == 0 || angleUp == 180)
+            if (Input.mousePosition == touchPos)
+            {
+                // A tap without a drag has no direction, so no row is twisted.
+            }
+            else if (angleUp == 0 || angleUp == 180)
             {
                 float foundationAngleF = Vector2.Angle(dirMouse, RotateCubeContainerOuter.forward);
                 float foundationAngleS = Vector2.Angle(dirMouse, RotateCubeContainerOuter.right);

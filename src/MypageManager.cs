@@ -33,7 +33,7 @@ public class MypageManager : MonoBehaviour {
     public GameObject PopupInfoPanelBase;
 
     private string[,] CsvKumaList;
-    private System.DateTime timeBackground;
+    private System.DateTime timeBackground = System.DateTime.Now;
     private static AndroidJavaObject m_plugin;
 
     private int remainTime = -1;

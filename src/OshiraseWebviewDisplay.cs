@@ -83,6 +83,10 @@ public class OshiraseWebviewDisplay : MonoBehaviour {
 		if(MypageManger.GetComponent<MypageManager>().loadingWaitCanvasDestroyFlag == true && displayflag == true && displayendflag == false ){
 			displayendflag = true;
 			
+			// 前回のWebViewは非表示のまま残さず破棄
+			if(webViewObject != null){
+				Destroy(webViewObject.gameObject);
+			}
 			webViewObject = (new GameObject(name)).AddComponent<WebViewObject>();
 			webViewObject.Init(gameObject.name, "CustomUserAgent/1.0.0");
 			

@@ -64,8 +64,8 @@ public class StateManager<State>{
 	public void NextState(){
 		++key;
 		step = 0;
-		// Only NextState updates state and step. SetState and NextStateAfterClick change key
-		// alone, so GetState can lag.
+		// Only NextState resets step; SetState keeps it, as a caller may set the step first.
+		// NextStateAfterClick changes key alone, so GetState can lag.
 		state = stateDic[key];
 	}
 
@@ -107,6 +107,10 @@ public class StateManager<State>{
 		if( !keyDic.TryGetValue( _state, out key) )
 		{
 			key = old_key;
+		}
+		else
+		{
+			state = _state;
 		}
 	}
 

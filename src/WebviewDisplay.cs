@@ -42,6 +42,10 @@ public class WebviewDisplay : MonoBehaviour
 
 		Button button = this.GetComponent<Button>();
 		button.onClick.AddListener (() => {
+			// The view of an earlier press is destroyed, not left hidden.
+			if(webViewObject != null) {
+				Destroy(webViewObject.gameObject);
+			}
 			webViewObject = new GameObject(name).AddComponent<WebViewObject>();
 			webViewObject.Init(name,"CustomUserAgent/1.0.0");
 			// Margins come from the last ChangeMargins call and stay 0 if it was never called.

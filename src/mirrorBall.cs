@@ -13,7 +13,7 @@ public class mirrorBall : MonoBehaviour {
 	public static int cornCount;		//生成数
 
 	void Start() {
-		cornCount = Xstep*Ystep;				//生成総数
+		cornCount = 0;				//生成総数
 		for (int i = 0; i < Ystep; i++) {	//uvゼロ位置から出発
 			for (int j = 0; j < Xstep; j++) {	//１ループ
 				// The radius is largest at the middle row and smaller toward the edges; with Ystep
@@ -23,6 +23,7 @@ public class mirrorBall : MonoBehaviour {
 				// items sit at the narrow ends.
 				if(i==0 && j%2==0 || i==Ystep-1 && j%2==0){continue;}//スキップ処理,xが偶数だったら
 				GameObject go = Instantiate (cornObj, (this.transform.position+new Vector3(tmp_arc,0,0)), this.transform.rotation) as GameObject;
+				cornCount++;
 				// Integer division: with Xstep 10 the step is 36 degrees, and even rows are
 				// shifted by 18 degrees. Values of Xstep that do not divide 360 lose the
 				// remainder.

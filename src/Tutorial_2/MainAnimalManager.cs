@@ -135,9 +135,8 @@ namespace Tutorial_2
 				int count=100;		//無限ループ対策の上限回数
 				while(list.Count<MainStatics.defaultSetKind){
 					int rndIdx=UnityEngine.Random.Range(0,listObjAnimal.Count);		//ランダムで取得したIndex
-					// Only the leader is excluded, so a non-leader kind can be added more than
-					// once and gain weight.
-					if(rndIdx!=idxLeaderAnimal){					//重複回避
+					// A kind already in the list, the leader included, is not added twice.
+					if(!list.Contains(rndIdx)){					//重複回避
 						list.Add(rndIdx);
 					}
 					//無限ループ対策。数回やっても決まらなかったら無理やり。普通なら10回以内に決まる。
@@ -150,18 +149,17 @@ namespace Tutorial_2
 			}
 			//抽選決定方法
 			if(MainStatics.defaultSetPair>1){
-				// Cap per kind, e.g. 7 pairs over 3 kinds gives ceil(2.33)=3 uses before a kind
-				// leaves the pool.
-				int ave=Mathf.CeilToInt((float)MainStatics.defaultSetPair/MainStatics.defaultSetKind);		//平均的な回数
+				// Cap per kind drawn, e.g. 7 pairs over 3 kinds gives ceil(2.33)=3 uses before a
+				// kind leaves the pool.
+				int ave=Mathf.CeilToInt((float)MainStatics.defaultSetPair/list.Count);		//平均的な回数
 				for(int i=1;i<MainStatics.defaultSetPair;i++){
 					int listIdx=UnityEngine.Random.Range(0,list.Count);			//listに記されたindexをランダムで決める
 					int rndIdx=list[listIdx];									//そのランダムで出したlistの中身
 					arrReturn[i]=rndIdx;										//rndIdxを入れる
 					int countNum=0;												//偏りカウント用
-					// Unfilled slots still hold 0, so index 0 is overcounted until those slots are
-					// written.
-					foreach(int idx in arrReturn){
-						if(idx==rndIdx){
+					// Only the slots filled so far are counted.
+					for(int j=0;j<=i;j++){
+						if(arrReturn[j]==rndIdx){
 							countNum++;
 						}
 					}

@@ -91,7 +91,7 @@ namespace Tutorial_2
 		public void SetAnimalIgnore(PLANE _plane, List<int> _listIdxIgnore){
 			//listIdxIgnoreに何も入っていなかったら
 			if(_listIdxIgnore.Count==0){
-				arrMainPlane[(int)_plane].SetAnimal();					//ignoreせずランダム
+				SetAnimal(_plane);					//ignoreせずランダム
 				return;
 			}
 

@@ -183,8 +183,12 @@ namespace Tutorial_2
                 //スワイプ方向の大まか判定用
                 Vector2 swipeDir = (Input.mousePosition - touchPos).normalized;
 
+                if (Input.mousePosition == touchPos)
+                {
+                    // A tap without a drag has no direction, so no row is twisted.
+                }
                 //Y軸固定
-                if (angleUp == 0 || angleUp == 180)
+                else if (angleUp == 0 || angleUp == 180)
                 {
                     // Passing a Vector3 to Vector2.Angle drops z, so the container axes are
                     // compared with the swipe as projected onto the screen plane.
@@ -1462,6 +1466,7 @@ namespace Tutorial_2
         {
             Twist(_fixedPos, _dir);
             Destroy(guide);
+            touchCube = null;
         }
 
         /// <summary>

@@ -210,6 +210,7 @@ namespace Tutorial_2
 		int bonusCoinTo;
 
 		int continueNum;
+		string strNotesContinue;		//置換前のコンティニュー確認文
 
 		int maniac = 0;
 
@@ -470,7 +471,11 @@ namespace Tutorial_2
 				arrTextContinue[1].text = ((long)res["high_score"]).ToString("#,0");
 				arrTextContinue[2].text = "あと " + ((long)res["diff"]).ToString("#,0");
 				arrTextContinue[3].text = ((long)res["coin"]).ToString("#,0");
-				string notes = arrTextContinue[4].text;
+				if(strNotesContinue == null)
+				{
+					strNotesContinue = arrTextContinue[4].text;
+				}
+				string notes = strNotesContinue;
 				notes = notes.Replace("[coin]", ((long)res["need_coin"]).ToString());
 				notes = notes.Replace("[sec]", ((long)res["sec"]).ToString());
 				arrTextContinue[4].text = notes;

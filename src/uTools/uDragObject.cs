@@ -38,7 +38,7 @@ namespace uTools
 
 			// Each drag step tweens over 0.02 s to the position shifted by the pointer's delta
 			// instead of jumping there.
-			uTweenPosition.Begin(gameObject, p0, p1, 0.02f, 0);
+			uTweenPosition.Begin(cacheTarget.gameObject, p0, p1, 0.02f, 0);
 		}
 
 		#endregion

@@ -192,6 +192,12 @@ public class HomeTests
 		Assert.True(View("WebviewDisplay", typeof(WebviewDisplay)).isVisible);
 		Play.Send("WebviewDisplay", "HandleMessage", "close");
 		Assert.False(View("WebviewDisplay", typeof(WebviewDisplay)).isVisible);
+		// pressed again: a new view, the closed one destroyed
+		var closed = View("WebviewDisplay", typeof(WebviewDisplay));
+		EngineHost.FindActive("WebviewDisplay").GetComponent<Button>().onClick.Invoke();
+		EngineHost.Step();
+		Assert.True(closed == null);
+		Assert.True(View("WebviewDisplay", typeof(WebviewDisplay)).isVisible);
 	}
 
 	[Fact]

@@ -371,6 +371,20 @@ public class RoundTests
 	}
 
 	[Fact]
+	public void ATapOnAFaceTwistsNothing()
+	{
+		var c = Cube();
+		var cubes = c.arrCube.Cast<MainCube>().ToList();
+		var before = cubes.Select(m => m.transform.position).ToList();
+		var at = ScreenPoint(c.arrCube[1, 1, 0].dicCubePlane[PLANE.TOP].transform.position);
+		EngineHost.SetMouse(at, true);
+		EngineHost.Step();
+		EngineHost.SetMouse(at, false);
+		for (int i = 0; i < 30; i++) EngineHost.Step();
+		Assert.Equal(before, cubes.Select(m => m.transform.position));
+	}
+
+	[Fact]
 	public void AfterATwistEachCubeIsIndexedByItsPlace()
 	{
 		var c = Cube();
@@ -410,6 +424,47 @@ public class RoundTests
 		faces[row].DoneAnimal(true);
 		faces[row].SetAnimal(0);
 		Assert.True(Lined(c));
+	}
+
+	/// <summary>
+	/// The first set when there are more pairs than kinds, in the round and in the tutorial: the
+	/// kinds drawn are all apart, none fills more than its share, and every slot is filled.
+	/// </summary>
+	[Theory]
+	[InlineData(typeof(MainAnimalManager), 4, 2, 2, 1)]
+	[InlineData(typeof(MainAnimalManager), 5, 3, 3, 0)]
+	[InlineData(typeof(Tutorial_2.MainAnimalManager), 4, 2, 2, 1)]
+	[InlineData(typeof(Tutorial_2.MainAnimalManager), 5, 3, 3, 0)]
+	public void TheFirstSetOfRepeatsDrawsDistinctKindsEachUpToItsShare(Type type, int pairs, int kinds, int animals, int leader)
+	{
+		EngineHost.Reset();
+		dynamic manager = new GameObject("Manager").AddComponent(type);
+		for (int i = 0; i < animals; i++) manager.GetListObjAnimal().Add(new GameObject("kuma" + i));
+		type.GetField("idxLeaderAnimal", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, leader);
+		MainStatics.defaultSetPair = Tutorial_2.MainStatics.defaultSetPair = pairs;
+		MainStatics.defaultSetKind = Tutorial_2.MainStatics.defaultSetKind = kinds;
+		for (int n = 0; n < 50; n++)
+		{
+			int[] set = manager.GetIdxAnimalFirstSetDuplication();
+			Assert.Equal(leader, set[0]);
+			Assert.Equal(kinds, set.Distinct().Count());
+			Assert.All(set.GroupBy(k => k), g => Assert.True(g.Count() <= (pairs + kinds - 1) / kinds));
+		}
+	}
+
+	[Fact]
+	public void SetStateRunsTheStateNamedAndKeepsTheStepSetBeforeIt()
+	{
+		var states = new StateManager<PLANE>();
+		var ran = new List<PLANE>();
+		foreach (var p in new[] { PLANE.TOP, PLANE.BOTTOM, PLANE.FRONT }) states.Add(p, () => ran.Add(p));
+		states.NextState();
+		states.step = 2;
+		states.SetState(PLANE.FRONT);
+		states.Execute();
+		Assert.Equal(new[] { PLANE.FRONT }, ran);
+		Assert.Equal(PLANE.FRONT, states.GetState());
+		Assert.Equal(2, states.step);
 	}
 
 	[Fact]

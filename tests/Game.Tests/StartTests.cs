@@ -63,6 +63,8 @@ public class StartTests
 	[Fact]
 	public void AnotherAppVersionOnTheServerShowsTheUpdateScreen()
 	{
+		// the server stand-in is started before its version is set
+		Play.Begin("Top");
 		GameServer.Server.AppVersion = "1_0_1";
 		try
 		{

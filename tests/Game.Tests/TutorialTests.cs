@@ -12,8 +12,10 @@ public class TutorialTests
 		Play.UntilScene("Tutorial");
 		Press("Explain0/ButtonTap");
 		Play.Until(() => EngineHost.FindActive("FingerSwipeCube0") != null);
-		// The step allows the right layer turned one way only: the other way is refused.
+		// The step allows the right layer turned one way only: the other way, or a tap, is refused.
 		Drag(348, 626, 256, 551);
+		Assert.Equal(Tutorial_2.Tutorial.SWIPE_2, Tutorial_2.MainStatics.tutorialStep);
+		Drag(348, 626, 348, 626);
 		Assert.Equal(Tutorial_2.Tutorial.SWIPE_2, Tutorial_2.MainStatics.tutorialStep);
 		Drag(348, 626, 440, 701);
 		Play.Until(() => EngineHost.FindActive("FingerSwipeCube1") != null);
