@@ -376,10 +376,7 @@ public class RoundTests
 		var c = Cube();
 		var cubes = c.arrCube.Cast<MainCube>().ToList();
 		var before = cubes.Select(m => m.transform.position).ToList();
-		var at = ScreenPoint(c.arrCube[1, 1, 0].dicCubePlane[PLANE.TOP].transform.position);
-		EngineHost.SetMouse(at, true);
-		EngineHost.Step();
-		EngineHost.SetMouse(at, false);
+		Drag(ScreenPoint(c.arrCube[1, 1, 0].dicCubePlane[PLANE.TOP].transform.position), Vector3.zero);
 		for (int i = 0; i < 30; i++) EngineHost.Step();
 		Assert.Equal(before, cubes.Select(m => m.transform.position));
 	}
