@@ -223,6 +223,8 @@ public class MainManager : MonoBehaviour {
 	private int intTime;
 	/// <summary>マジッくまタイム残り時間</summary>
 	private int intFeverTime;
+	/// <summary>カウントダウン表示の元の色</summary>
+	private Color colorCountDown;
 	/// <summary>現在アクセス中か</summary>
 	private bool isAccessing;
 	/// <summary>現在アクセスに失敗したか</summary>
@@ -335,6 +337,7 @@ public class MainManager : MonoBehaviour {
 		time = limitTime;
 		textTime.text = time.ToString("f0");
 		imageTime.fillAmount = 1f;
+		colorCountDown = textCountDown.color;
 
 		//結果情報初期化
 		resultData.listGetAnimal = new List<MainAnimal>();
@@ -1026,6 +1029,9 @@ public class MainManager : MonoBehaviour {
 
 			// 制限時間ゲージ更新
 			imageTime.fillAmount = time / limitTime;
+
+			//カウントダウン表示の色を戻す
+			textCountDown.color = colorCountDown;
 		}
 
 	}
