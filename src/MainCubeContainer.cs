@@ -409,7 +409,7 @@ public class MainCubeContainer : MonoBehaviour
         int idxAnimal = MainStatics.animalManager.GetIdxAnimalAtRandom(); 
         while (true)
         {
-            bool flag = true;
+            bool noSameAnimal = true;
             randomX = UnityEngine.Random.Range(0, cubeNum);
             randomY = UnityEngine.Random.Range(0, cubeNum);
             randomZ = UnityEngine.Random.Range(0, cubeNum);
@@ -424,11 +424,11 @@ public class MainCubeContainer : MonoBehaviour
             {
                 if (kvp.Value.animal != null && kvp.Value.animal.idxAnimal == idxAnimal)
                 {
-                    flag = false;
+                    noSameAnimal = false;
                     break;
                 }
             }
-            if (!flag)
+            if (!noSameAnimal)
             {
                 continue;
             }
