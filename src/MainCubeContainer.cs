@@ -1341,7 +1341,7 @@ public class MainCubeContainer : MonoBehaviour
     /// </summary>
     public void RandomDone(int _doneNum)
     {
-        int num = 0;
+        int pickNum = 0;
         for (int i = 0; i < _doneNum && MainStatics.animalManager.listAnimalOnCube.Count > 0; i++)
         {
             // Range with an int upper bound excludes it, so rand is a valid index. Picking stops
@@ -1364,12 +1364,12 @@ public class MainCubeContainer : MonoBehaviour
                 }
             }
 
-            num++;
+            pickNum++;
         }
 
         MainStatics.scoreManager.SetBoxExec(true);
 
-        for(int j = 0; j < num; j++)
+        for(int j = 0; j < pickNum; j++)
         {
             addWaitNum += 1;
             Invoke("AddAnimal", 0.5f);
