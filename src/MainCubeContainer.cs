@@ -607,8 +607,7 @@ public class MainCubeContainer : MonoBehaviour
         // stepped back. That twist stays applied, and later twists go on moving the cube.
         for (int i = 0; i < shuffleNum; i++)
         {
-            bool done = ShuffleCube();
-            if (done)
+            if (ShuffleCube())
             {
                 i--;
             }
