@@ -136,8 +136,8 @@ public class MainScoreManager : MonoBehaviour {
 		this.coin += addCoin;
 
 		// Totals are updated at once; only the display lags behind through the queue.
-		int[] array = new int[]{ addScore, sourceScore, this.score, 0, addCoin, sourceCoin, this.coin, 0 };
-		this.listCountUpEffect.Add (array);
+		int[] countUpData = new int[]{ addScore, sourceScore, this.score, 0, addCoin, sourceCoin, this.coin, 0 };
+		this.listCountUpEffect.Add (countUpData);
 	}
 
 	private void OnUpdateScore(int _val){
@@ -157,16 +157,16 @@ public class MainScoreManager : MonoBehaviour {
 	public void AddScore(int _addScore){
 		int sourceScore = this.score;
 		this.score += _addScore;
-		int[] array = new int[]{ _addScore, sourceScore, this.score, 1, 0, 0, 0, 0 };
-		this.listCountUpEffect.Add (array);
+		int[] countUpData = new int[]{ _addScore, sourceScore, this.score, 1, 0, 0, 0, 0 };
+		this.listCountUpEffect.Add (countUpData);
 	}
 
 	// キューブで加算されたコイン以外の加算値
 	public void AddCoin(int _addCoin){
 		int sourceCoin = this.coin;
 		this.coin += _addCoin;
-		int[] array = new int[]{ 0, 0, 0, 0, _addCoin, sourceCoin, this.coin, 1 };
-		this.listCountUpEffect.Add (array);
+		int[] countUpData = new int[]{ 0, 0, 0, 0, _addCoin, sourceCoin, this.coin, 1 };
+		this.listCountUpEffect.Add (countUpData);
 	}
 
 	/**
