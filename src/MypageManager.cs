@@ -1057,7 +1057,7 @@ public class MypageManager : MonoBehaviour {
     /// </summary>
     private int SetRanking(IList listRank, Transform container, bool friendRank = false, bool friendManiac = false){
         int centerNo = 0;
-        int num = 0;
+        int rowNo = 0;
         foreach (object val in listRank){
             Dictionary<string, object> dicRow = (Dictionary<string, object>)val;
             GameObject obj = Instantiate(objRankingRow);
@@ -1087,10 +1087,10 @@ public class MypageManager : MonoBehaviour {
                 refer.objImageStars[i].SetActive(false);
             }
 
-            num++;
+            rowNo++;
             if((long)dicRow["mine"] == 1){
-                centerNo = num;
-                container.GetComponent<ScrollController>().SetCenterItemNo = num;
+                centerNo = rowNo;
+                container.GetComponent<ScrollController>().SetCenterItemNo = rowNo;
                 refer.textName.color = Color.red;
                 refer.textRank.color = Color.red;
                 refer.textScore.color = Color.red;
