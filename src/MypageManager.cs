@@ -143,7 +143,7 @@ public class MypageManager : MonoBehaviour {
                 m_plugin = new AndroidJavaClass("jp.foxbat.LocalNotificationAsset.Plugin");
             }
             if(m_plugin != null){
-                m_plugin.CallStatic("cancelNotification", (int)0);
+                m_plugin.CallStatic("cancelNotification", 0);
             }
 
             IDictionary ResData = GlobalParam.GetInstance().GetUserData();
