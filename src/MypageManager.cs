@@ -311,7 +311,7 @@ public class MypageManager : MonoBehaviour {
         }
         // The kuma list is read from the fourth result field, not the second used by the other
         // requests.
-        string res2 = GlobalParam.GetInstance().DecryptAES128(res_list[3]);
+        string res2 = GlobalParam.GetInstance().DecryptAES128(res_list[(int)MyPageParam.KUMA_LIST]);
         IList ListCompKuma2 = (IList)MiniJSON.Json.Deserialize(res2);
         CsvKumaList = GlobalParam.GetInstance().GetKumaList(ListCompKuma2);
 
@@ -776,10 +776,10 @@ public class MypageManager : MonoBehaviour {
             }
             
             // reward_type 1 loads the image from Gift and 2 from Kumalist, named by reward_no.
-            if(int.Parse(ResData["reward_type"].ToString()) == 1){
+            if(int.Parse(ResData["reward_type"].ToString()) == (int)RewardParam.ITEM_GIFT){
                 GameObject.Find("MissionAchievementImage").GetComponent<Image>().sprite = Resources.Load<Sprite>("Gift/" + ResData["reward_no"].ToString());
             }
-            else if(int.Parse(ResData["reward_type"].ToString()) == 2){
+            else if(int.Parse(ResData["reward_type"].ToString()) == (int)RewardParam.KUMA){
                 GameObject.Find("MissionAchievementImage").GetComponent<Image>().sprite = Resources.Load<Sprite>("Kumalist/" + ResData["reward_no"].ToString());
             }
             GameObject.Find("MissionAchievementText4").GetComponent<Text>().text = ResData["reward_num"].ToString();
