@@ -301,11 +301,11 @@ public class ResultManager : MonoBehaviour
 				GameObject.Find ("MissionAchievementText3").GetComponent<UnityEngine.UI.Text>().text = "キューブパズルを" + ResData["mission_achievement"].ToString () + "回プレイする";
 			}
 
-			if(int.Parse(ResData["reward_type"].ToString()) == 1) 
+			if(int.Parse(ResData["reward_type"].ToString()) == (int)RewardParam.ITEM_GIFT) 
 			{
 				GameObject.Find ("MissionAchievementImage").GetComponent<UnityEngine.UI.Image>().sprite = Resources.Load<Sprite>("Gift/"+ ResData["reward_no"].ToString ());
 			}
-			else if(int.Parse(ResData["reward_type"].ToString()) == 2) 
+			else if(int.Parse(ResData["reward_type"].ToString()) == (int)RewardParam.KUMA) 
 			{
 				GameObject.Find ("MissionAchievementImage").GetComponent<UnityEngine.UI.Image>().sprite = Resources.Load<Sprite>("Kumalist/"+ ResData["reward_no"].ToString ());
 			}
