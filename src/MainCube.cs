@@ -34,27 +34,27 @@ public class MainCube : MonoBehaviour {
 			// grid position; a cube with cubeNum 1 has x, y and z all 0, so only the 0 branches
 			// apply.
 			if (this.y == 0) {
-				arrMainPlane[0].gameObject.SetActive (false);
+				arrMainPlane[(int)PLANE.TOP].gameObject.SetActive (false);
 			}
 			else if (this.y == MainStatics.cubeNum-1) {
-				arrMainPlane[1].gameObject.SetActive (false);
+				arrMainPlane[(int)PLANE.BOTTOM].gameObject.SetActive (false);
 			}
 
 
 			if (this.x == 0) {
-				arrMainPlane[5].gameObject.SetActive (false);
+				arrMainPlane[(int)PLANE.RIGHT].gameObject.SetActive (false);
 			}
 			else if (this.x == MainStatics.cubeNum-1) {
-				arrMainPlane[4].gameObject.SetActive (false);
+				arrMainPlane[(int)PLANE.LEFT].gameObject.SetActive (false);
 			}
 
 
 
 			if (this.z == 0) {
-				arrMainPlane[3].gameObject.SetActive (false);
+				arrMainPlane[(int)PLANE.BACK].gameObject.SetActive (false);
 			}
 			else if (this.z == MainStatics.cubeNum-1) {
-				arrMainPlane[2].gameObject.SetActive (false);
+				arrMainPlane[(int)PLANE.FRONT].gameObject.SetActive (false);
 			}
 
 		}
