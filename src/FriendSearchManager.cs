@@ -190,7 +190,7 @@ public class FriendSearchManager : MonoBehaviour
 			FriendDetail.transform.FindChild ("ScoreText").gameObject.GetComponent<Text> ().text = ResData [ "score" ].ToString ();
 			// The leader sprite path is "KumaList/" plus the unit number, e.g. "KumaList/12"; a
 			// missing resource leaves the sprite null.
-			FriendDetail.transform.FindChild ("LeaderImage").gameObject.GetComponent<Image> ().sprite = Resources.Load<Sprite>("KumaList/" + ResData ["leader_unit_no"].ToString() ) as Sprite;
+			FriendDetail.transform.FindChild ("LeaderImage").gameObject.GetComponent<Image> ().sprite = Resources.Load<Sprite>("KumaList/" + ResData ["leader_unit_no"].ToString() );
 
 			FriendSearchPanel.SetActive(false);
 			FriendOfferPanel.SetActive(true);
