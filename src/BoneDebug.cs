@@ -77,14 +77,14 @@ public class BoneDebug : MonoBehaviour {
 		// Head reads now, so it must be set before the pointer is drawn.
 		now = t;
 		
-		int num = 5;
+		int divisor = 5;
 		
 		// Side edges turn ±45° about the bone's right axis at a fifth of its length, forming a
 		// diamond. A 1-unit bone gives 0.2-unit edges.
-		Vector3 v = Quaternion.AngleAxis(45, t.right) * (((Head) - t.position)/num);
+		Vector3 v = Quaternion.AngleAxis(45, t.right) * (((Head) - t.position)/divisor);
 		Gizmos.DrawLine(t.position, t.position +v);
 		Gizmos.DrawLine(t.position  + v, Head);
-		v = Quaternion.AngleAxis(-45, t.right) * (((Head) - t.position)/num);
+		v = Quaternion.AngleAxis(-45, t.right) * (((Head) - t.position)/divisor);
 		Gizmos.DrawLine(t.position, t.position + v);
 		Gizmos.DrawLine(t.position  + v, Head);
 		
