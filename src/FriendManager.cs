@@ -77,7 +77,7 @@ public class FriendManager : MonoBehaviour {
 				FriendDetail.transform.FindChild ("NameText").gameObject.GetComponent<Text> ().text = ResData [ "nickname" ].ToString ();
 				FriendDetail.transform.FindChild ("CommentText").gameObject.GetComponent<Text> ().text = Comment(ResData ["mycomment"]);
 				FriendDetail.transform.FindChild ("ScoreText").gameObject.GetComponent<Text> ().text = ResData [ "score" ].ToString ();
-				FriendDetail.transform.FindChild ("LeaderImage").gameObject.GetComponent<Image> ().sprite = Resources.Load<Sprite>("KumaList/" + ResData ["leader"].ToString() ) as Sprite;
+				FriendDetail.transform.FindChild ("LeaderImage").gameObject.GetComponent<Image> ().sprite = Resources.Load<Sprite>("KumaList/" + ResData ["leader"].ToString() );
 				FriendDetail.SetActive(true);
 			}
 		}
