@@ -25,9 +25,9 @@ namespace Tutorial_2 {
 
             // Only exact 0 or 180 count here, so a plane at 90 degrees moves on to the forward
             // axis test.
-            float angleBottom = Mathf.Round(Vector3.Angle(transform.up, _transContainer.right));
-            if (angleBottom == 0) { return PLANE.RIGHT; }
-            if (angleBottom == 180) { return PLANE.LEFT; }
+            float angleRight = Mathf.Round(Vector3.Angle(transform.up, _transContainer.right));
+            if (angleRight == 0) { return PLANE.RIGHT; }
+            if (angleRight == 180) { return PLANE.LEFT; }
 
             float anglefront = Mathf.Round(Vector3.Angle(transform.up, _transContainer.forward));
             if (anglefront == 0) { return PLANE.BACK; }
