@@ -275,9 +275,9 @@ namespace Tutorial_2
 				}
 
 				// 発動したボーナスを表示
-				GameObject gameObject = Instantiate (objActiveBonus);
-				gameObject.transform.SetParent (transActiveBonusContainer, false);
-				gameObject.GetComponent<MainActiveBonus> ().Set (type, val, addedTime);
+				GameObject obj = Instantiate (objActiveBonus);
+				obj.transform.SetParent (transActiveBonusContainer, false);
+				obj.GetComponent<MainActiveBonus> ().Set (type, val, addedTime);
 			}
 			dicStackActiveBonus.Clear ();
 			listSetAnimal.Clear ();
