@@ -639,8 +639,7 @@ namespace Tutorial_2
             //変換
             for (int j = 0; j < shuffleNum; j++)
             {
-                bool flag = ShuffleCube();
-                if (flag) { j--; }
+                if (ShuffleCube()) { j--; }
             }
 
             //解放
