@@ -36,19 +36,19 @@ namespace Tutorial_2
 				// Outer faces of the grid are hidden by position; indices 0–5 map to top, bottom,
 				// front, back, left, right.
 				if(y==0){
-					arrMainPlane[0].gameObject.SetActive(false);				// 上面は非表示
+					arrMainPlane[(int)PLANE.TOP].gameObject.SetActive(false);				// 上面は非表示
 				}else if(y==MainStatics.cubeNum-1){
-					arrMainPlane[1].gameObject.SetActive(false);				// 底面は非表示
+					arrMainPlane[(int)PLANE.BOTTOM].gameObject.SetActive(false);				// 底面は非表示
 				}
 				if(x==0){
-					arrMainPlane[5].gameObject.SetActive(false);				// 右側
+					arrMainPlane[(int)PLANE.RIGHT].gameObject.SetActive(false);				// 右側
 				}else if(x==MainStatics.cubeNum-1){
-					arrMainPlane[4].gameObject.SetActive(false);				// 左側
+					arrMainPlane[(int)PLANE.LEFT].gameObject.SetActive(false);				// 左側
 				}
 				if(z==0){
-					arrMainPlane[3].gameObject.SetActive(false);				// 奥側
+					arrMainPlane[(int)PLANE.BACK].gameObject.SetActive(false);				// 奥側
 				}else if(z==MainStatics.cubeNum-1){
-					arrMainPlane[2].gameObject.SetActive(false);				// 手前側
+					arrMainPlane[(int)PLANE.FRONT].gameObject.SetActive(false);				// 手前側
 				}
 			}
 		}
