@@ -59,7 +59,7 @@ public class GachaBuyManager : MonoBehaviour
 			kumaMaxFlag = true;
 		}
 
-		string res2 = GlobalParam.GetInstance().DecryptAES128(res_list[3]);
+		string res2 = GlobalParam.GetInstance().DecryptAES128(res_list[(int)MyPageParam.KUMA_LIST]);
 		IList json2 = null;
 		json2 = (IList)Json.Deserialize(res2);
 		CsvKumaList = GlobalParam.GetInstance().GetKumaList(json2);

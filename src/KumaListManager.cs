@@ -76,7 +76,7 @@ public class KumaListManager : MonoBehaviour {
 		}
 
 		//APIからくまのリストを取得
-		string res2 = GlobalParam.GetInstance().DecryptAES128(res_list[3]);
+		string res2 = GlobalParam.GetInstance().DecryptAES128(res_list[(int)MyPageParam.KUMA_LIST]);
 		System.Collections.IList json2 = (System.Collections.IList)MiniJSON.Json.Deserialize(res2);
 		CsvKumaList = GlobalParam.GetInstance().GetKumaList(json2);
 		kumaListNum = json2.Count;
